@@ -1,0 +1,10 @@
+/*
+ * An empty component that declares no fields or methods.
+ */
+using UnityEngine;
+
+namespace Oblerio
+{
+	public class Broadcast : MonoBehaviour {
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Oblerio
+{
+    public class DisableLensShaderButton : MenuButton
+    {
+        protected override void OnClick()
+        {
+            if (!enabled) return;
+            
+            GetComponentInParent<PauseMenu>().Toggle(false);
+        }
+    }
+}

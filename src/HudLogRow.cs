@@ -1,0 +1,22 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Oblerio
+{
+    public class HudLogRow : MonoBehaviour
+
+    {
+
+        public Text Text;
+        public float Height;
+        public float InitPanelAlpha;
+        [HideInInspector]
+        public Image Image;
+
+        void Start()
+        {
+            Image = GetComponent<Image>();
+            InitPanelAlpha = Image.color.a;
+        }
+    }
+}

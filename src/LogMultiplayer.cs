@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Oblerio
+{
+    public class LogMultiplayer : MonoBehaviour
+    {
+
+        void Start()
+        {
+            
+        }
+        
+        
+    }
+}

@@ -1,0 +1,13 @@
+using UnityEngine;
+
+namespace Oblerio
+{
+    public class LogSessionStart : MonoBehaviour
+    {
+        void Start()
+        {
+            Analytics.StartSession();
+        }
+    }
+
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+using System.Collections.Generic;
+
+namespace Oblerio
+{
+    public class NetworkMessageHandlers : Dictionary<NetworkMessageType, MessageHandler>
+    {
+    }
+}

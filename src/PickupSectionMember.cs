@@ -1,0 +1,5 @@
+namespace Oblerio
+{
+    public class PickupSectionMember: SectionMember {
+    }
+};

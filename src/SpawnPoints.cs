@@ -1,0 +1,14 @@
+using UnityEngine;
+
+namespace Oblerio
+{
+	public class SpawnPoints : MonoBehaviour 
+	{
+	  public GameObject[] Points;
+		
+		void Start () 
+		{
+	    Points = GameObject.FindGameObjectsWithTag("SpawnPoint");
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace Oblerio
+{
+    /// <summary>
+    /// Триггер завершения Туториала. Завершает тутори при прохождении игрока
+    /// </summary>
+    public class TutorCompleteTrigger : MonoBehaviour
+    {
+        void OnTriggerEnter(Collider other)
+        {
+            Loader.SetTutorIsCompleted();
+        }
+    }
+}
