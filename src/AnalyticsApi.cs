@@ -83,7 +83,7 @@ namespace Oblerio
 			Instance.api.AddRequest(req);
 		}
 
-		public static void LogEvent(string object_name, string event_name, string[] attr)
+		public static void LogEvent(string object_name, string event_name, params string[] attr)
 		{
 			if (Instance == null)return;
 

@@ -17,6 +17,7 @@ namespace Oblerio
 		public float Level = 0f;
 		public bool AutoFadein = true;
 		public float AutoFadeinSpeed = 1f;
+		public FadeCanvas[] Canvases = new FadeCanvas[0];
 
 		Material material;
 

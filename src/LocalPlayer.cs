@@ -104,7 +104,7 @@ namespace Oblerio
                 source: reader.ReadVector3(), 
                 direction: reader.ReadVector3(), 
                 point: reader.ReadVector3(), 
-                amount: reader.ReadInt32());
+                damage_amount: reader.ReadInt32());
         }
     }
 }

@@ -12,7 +12,7 @@ using UnityEngine.Networking;
 namespace Oblerio
 {
     // Extends Unity's Network Manager to deal with active game session tracking.
-    public class NetworkManager2 : NetworkManager
+    public class NetworkManager2 : UnityEngine.Networking.NetworkManager
     {
         [HideInInspector]
         public bool isServer;

@@ -5,7 +5,7 @@ namespace Oblerio
     /// <summary>
     /// Перейти в Google Play по BundleID
     /// </summary>
-    public class OpenGooglePlayMenuItem : VRMenuItem
+    public class OpenGooglePlayMenuItem : MenuButton
     {
         public string BundleID;
 

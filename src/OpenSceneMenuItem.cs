@@ -7,7 +7,7 @@ namespace Oblerio
     /// <summary>
     /// Открывает другую сцену
     /// </summary>
-    public class OpenSceneMenuItem : VRMenuItem
+    public class OpenSceneMenuItem : MenuButton
     {
         /// <summary>
         /// Name of the Scene
