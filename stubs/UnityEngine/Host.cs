@@ -35,11 +35,15 @@ namespace UnityEngine
 			World.EndOfFrame();
 		}
 
-		/// <summary>An inactive object that scenes use as a prefab: Instantiate gives active clones.</summary>
+		/// <summary>
+		/// An inactive object that scenes use as a prefab: Instantiate gives active clones, and like a
+		/// prefab asset it outlives scene loads.
+		/// </summary>
 		public static GameObject Prefab(string name, params Type[] components)
 		{
 			var go = new GameObject(name);
 			go.SetActive(false);
+			go.keep_on_load = true;
 			foreach (var type in components) go.AddComponent(type);
 			return go;
 		}
