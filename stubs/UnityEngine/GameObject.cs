@@ -53,6 +53,7 @@ namespace UnityEngine
 			if (typeof(Transform).IsAssignableFrom(type)) return World.ReplaceTransform(this, type);
 			var c = (Component)Activator.CreateInstance(type, true);
 			c.game_object = this;
+			World.InitSerialized(c);
 			components.Add(c);
 			if (activeInHierarchy) World.Activate(this);
 			return c;

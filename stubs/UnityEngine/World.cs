@@ -429,6 +429,7 @@ namespace UnityEngine
 			scene_name = "";
 			scene_index = -1;
 			pending_scene = null;
+			Physics.Clear();
 		}
 
 		// ---- Instantiate ----
@@ -547,6 +548,27 @@ namespace UnityEngine
 			copy_fields(value, instance, map);
 			result = instance;
 			return true;
+		}
+
+		/// <summary>
+		/// A script's serialized arrays, lists and [Serializable] objects are never null after Unity
+		/// deserializes it, also on AddComponent: they start empty.
+		/// </summary>
+		internal static void InitSerialized(object obj, int depth = 0)
+		{
+			if (depth > 5 || obj.GetType().Assembly == engine) return;
+			for (var t = obj.GetType(); t != null && t != typeof(object) && t.Assembly != engine; t = t.BaseType)
+			{
+				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (f.IsNotSerialized || f.IsInitOnly || f.GetValue(obj) != null || (!f.IsPublic && f.GetCustomAttribute<SerializeField>() == null)) continue;
+					var type = f.FieldType;
+					if (!is_serializable(type) || type.IsValueType || type == typeof(string) || typeof(Object).IsAssignableFrom(type)) continue;
+					var value = type.IsArray ? Array.CreateInstance(type.GetElementType(), 0) : Activator.CreateInstance(type, true);
+					f.SetValue(obj, value);
+					if (!type.IsArray && !type.IsGenericType) InitSerialized(value, depth + 1);
+				}
+			}
 		}
 
 		static bool is_serializable(Type type)
