@@ -67,9 +67,11 @@ namespace Oblerio
             StopCoroutine("UpdateGameList");
 
             StopClient();
-            // The online scene name becomes the broadcast payload. It is read here, at server
-            // start, before NetworkManager2 clears it after the scene change.
-            StartAsServer(manager.onlineScene);
+            // Broadcasts vrtps:name:ip:port:level, the form OnReceivedBroadcast reads: this device,
+            // the manager's address and port, and its online scene, read here at server start
+            // before NetworkManager2 clears it after the scene change.
+            StartAsServer("vrtps:" + SystemInfo.deviceName.Replace(':', ' ') + ":" + manager.networkAddress + ":"
+                + manager.networkPort + ":" + manager.onlineScene);
         }
 
         void StopServer()

@@ -1,6 +1,7 @@
 /*
- * Server-authoritative physics crate. The server simulates the rigidbody, applies hit impulses and
- * sends its pose to clients every 0.1 seconds over channel 1. Clients make the body kinematic and
+ * Server-authoritative physics crate. The server simulates the rigidbody, applies hit impulses (from
+ * ApplyHit, and from the UNet player's shots through INetworkHit) and sends its pose to clients
+ * every 0.1 seconds over channel 1. Clients make the body kinematic and
  * ease it toward the last received pose each frame.
  */
 using System.Collections;
@@ -10,7 +11,7 @@ using UnityEngine.Networking;
 namespace Oblerio
 {
     [RequireComponent(typeof(NetworkIdentity))]
-    public class NetworkBox : NetworkBehaviour, IHitHandler
+    public class NetworkBox : NetworkBehaviour, IHitHandler, INetworkHit
 	{
         private Rigidbody rigidbody;
 
@@ -64,6 +65,14 @@ namespace Oblerio
         public virtual bool ApplyHit(int source_id, HitSourceType source_type, Vector3 source, Vector3 direction, Vector3 point, int amount) {
             rigidbody.AddForceAtPosition(direction, point, ForceMode.Impulse);
             return false;
+        }
+
+        /// <summary>The UNet player's shot (NetworkPlayer1.CmdShoot, on the server) pushes the box as ApplyHit does.</summary>
+        [Server]
+        public void CmdHit(Vector3 origin, Vector3 direction, Vector3 point, float amount)
+        {
+            if (!isServer) return;
+            ApplyHit(0, HitSourceType.PlayerShoot, origin, direction, point, Mathf.RoundToInt(amount));
         }
 
         [ClientRpc(channel = 1)]

@@ -1,13 +1,18 @@
 // Unity engine stand-in written for this project: UNet's high-level API the game's scripts use
 // (NetworkBehaviour and its command table, NetworkIdentity, NetworkServer/NetworkClient, the UNet
-// attributes, NetworkManager and NetworkDiscovery). Nothing connects yet: the server never
-// listens, clients never connect, and objects are never spawned, so isServer, isClient and
-// isLocalPlayer stay false. NetworkManager's Start/Stop methods run their callbacks in UNet's
-// order, and NetworkDiscovery runs on NetworkTransport as UNet's does.
+// attributes, NetworkManager and NetworkDiscovery), as a host runs it in one process. No game
+// server or relay is rebuilt: listening binds nothing and a plain client never connects, so the
+// only client is a host's own. NetworkManager runs its callbacks in UNet's order; a server's
+// online scene loads, its network objects are spawned (netId, isServer, and isClient on a host),
+// OnServerSceneChanged runs and a host spawns playerPrefab as its local player. A host's commands
+// run directly (the weaver's CallCmd code checks isServer); the server serializes dirty SyncVars
+// at the send interval, and with no remote client OnDeserialize is never called. NetworkDiscovery
+// runs on NetworkTransport as UNet's does.
 using System;
 using System.Collections.Generic;
 using System.Text;
 using UnityEngine.Networking.Match;
+using UnityEngine.SceneManagement;
 
 namespace UnityEngine.Networking
 {
@@ -46,22 +51,32 @@ namespace UnityEngine.Networking
 		public bool isServer { get; internal set; }
 		public bool isClient { get; internal set; }
 		public bool isLocalPlayer { get; internal set; }
+		internal bool player;
+
+		// UNet's UNetUpdate: the server sends its objects' dirty SyncVars.
+		void LateUpdate()
+		{
+			if (!isServer) return;
+			foreach (var b in GetComponents<NetworkBehaviour>()) b.SendDirty();
+		}
+
+		internal void ClearRoles()
+		{
+			netId = default(NetworkInstanceId);
+			isServer = isClient = isLocalPlayer = false;
+		}
 	}
 
 	public class NetworkBehaviour : MonoBehaviour
 	{
 		public delegate void CmdDelegate(NetworkBehaviour obj, NetworkReader reader);
 
-		struct Invoker
-		{
-			public Type invokeClass;
-			public CmdDelegate invokeFunction;
-		}
-
-		// Command hash -> the class that declares the command and the function that runs it.
-		static readonly Dictionary<int, Invoker> command_delegates = new Dictionary<int, Invoker>();
+		const float SendInterval = 0.1f;
+		// Command hash -> the function that runs it on the server.
+		static readonly Dictionary<int, CmdDelegate> command_delegates = new Dictionary<int, CmdDelegate>();
 
 		uint dirty_bits;
+		float last_send = float.MinValue;
 		NetworkIdentity identity_cache;
 
 		NetworkIdentity identity
@@ -92,24 +107,10 @@ namespace UnityEngine.Networking
 		/// <summary>Records the command once per hash, as UNet does.</summary>
 		protected static void RegisterCommandDelegate(Type invokeClass, int cmdHash, CmdDelegate func)
 		{
-			if (command_delegates.ContainsKey(cmdHash)) return;
-			command_delegates[cmdHash] = new Invoker { invokeClass = invokeClass, invokeFunction = func };
+			if (!command_delegates.ContainsKey(cmdHash)) command_delegates[cmdHash] = func;
 		}
 
-		/// <summary>The function registered for a command hash, or null.</summary>
-		internal static CmdDelegate GetCommandDelegate(int cmdHash, out Type invokeClass)
-		{
-			Invoker inv;
-			if (command_delegates.TryGetValue(cmdHash, out inv))
-			{
-				invokeClass = inv.invokeClass;
-				return inv.invokeFunction;
-			}
-			invokeClass = null;
-			return null;
-		}
-
-		/// <summary>There is no connection to a server yet, so the command is not sent.</summary>
+		/// <summary>Reached by a client that is not the server: it has no connection here, so nothing is sent.</summary>
 		protected void SendCommandInternal(NetworkWriter writer, int channelId, string cmdName)
 		{
 			if (!isLocalPlayer)
@@ -118,6 +119,15 @@ namespace UnityEngine.Networking
 				return;
 			}
 			Debug.LogError("Send command attempted with no client running [client=null].");
+		}
+
+		/// <summary>At the send interval, dirty SyncVars are serialized for the clients (there are none
+		/// besides a host's own, which needs nothing) and the bits are cleared when OnSerialize wrote.</summary>
+		internal void SendDirty()
+		{
+			if (dirty_bits == 0 || Time.time - last_send < SendInterval) return;
+			if (OnSerialize(new NetworkWriter(), false)) dirty_bits = 0;
+			last_send = Time.time;
 		}
 
 		/// <summary>UNet's default: an empty dirty mask on updates, nothing written.</summary>
@@ -142,15 +152,60 @@ namespace UnityEngine.Networking
 
 	public static class NetworkServer
 	{
+		static uint next_net_id = 1;
+		static readonly List<NetworkIdentity> spawned = new List<NetworkIdentity>();
+
 		public static bool active { get; internal set; }
 
-		/// <summary>Nothing listens yet, so this reports failure and the server stays inactive.</summary>
-		public static bool Listen(MatchInfo matchInfo, int listenPort) { return false; }
+		/// <summary>Marks the server active, as UNet's relay listen does; nothing is bound.</summary>
+		public static bool Listen(MatchInfo matchInfo, int listenPort)
+		{
+			active = true;
+			return true;
+		}
+
+		/// <summary>Gives the object a netId and the server's role (and the client's on a host), and
+		/// serializes its initial state for the clients.</summary>
+		internal static void Spawn(NetworkIdentity id, bool localPlayer)
+		{
+			id.netId = new NetworkInstanceId(next_net_id++);
+			id.isServer = true;
+			id.isClient = NetworkClient.active;
+			id.isLocalPlayer = id.player = localPlayer;
+			spawned.Add(id);
+			foreach (var b in id.GetComponents<NetworkBehaviour>()) b.OnSerialize(new NetworkWriter(), true);
+		}
+
+		/// <summary>The scene's network objects not spawned yet.</summary>
+		internal static void SpawnObjects()
+		{
+			foreach (var id in Object.FindObjectsOfType<NetworkIdentity>())
+				if (id.netId.Value == 0) Spawn(id, false);
+		}
+
+		/// <summary>The host's own client joins: it is client of every spawned object.</summary>
+		internal static void ConnectLocalClient()
+		{
+			foreach (var id in spawned) if (id != null) id.isClient = true;
+		}
+
+		/// <summary>Ends the server: its players go, the other objects lose their roles.</summary>
+		internal static void Shutdown()
+		{
+			active = false;
+			foreach (var id in spawned)
+			{
+				if (id == null) continue;
+				if (id.player) Object.Destroy(id.gameObject);
+				id.ClearRoles();
+			}
+			spawned.Clear();
+		}
 	}
 
 	public class NetworkClient
 	{
-		/// <summary>True while a client is connected; nothing connects yet.</summary>
+		/// <summary>True while a client runs: a host's own, or one started toward a server (it never connects here).</summary>
 		public static bool active { get; internal set; }
 	}
 
@@ -164,8 +219,9 @@ namespace UnityEngine.Networking
 		public GameObject playerPrefab;
 		public NetworkMatch matchMaker;
 
-		bool server_started;
 		NetworkClient client;
+		bool host, server_started;
+		string loading_scene;
 
 		// As UNet with its default dontDestroyOnLoad: the first manager becomes the singleton and
 		// survives scene loads; a later one leaves the singleton alone.
@@ -181,27 +237,40 @@ namespace UnityEngine.Networking
 			matchMaker = gameObject.AddComponent<NetworkMatch>();
 		}
 
-		/// <summary>Runs the server callbacks; nothing listens yet.</summary>
-		public void StartServer()
+		/// <summary>UNet's order: OnStartServer, listen, then the online scene loads (see
+		/// OnLevelWasLoaded) or, without one, the scene's network objects are spawned at once.</summary>
+		public bool StartServer()
 		{
 			OnStartServer();
-			server_started = true;
+			NetworkServer.active = server_started = true;
+			if (!string.IsNullOrEmpty(onlineScene) && onlineScene != SceneManager.GetActiveScene().name)
+			{
+				loading_scene = onlineScene;
+				SceneManager.LoadScene(onlineScene);
+			}
+			else NetworkServer.SpawnObjects();
+			return true;
 		}
 
-		/// <summary>Runs the client callbacks with a client that does not connect yet.</summary>
+		/// <summary>Runs the client callbacks; the client never connects (a game's server is not rebuilt).</summary>
 		public NetworkClient StartClient()
 		{
 			client = new NetworkClient();
+			NetworkClient.active = true;
 			OnStartClient(client);
 			return client;
 		}
 
+		/// <summary>The server, then its own client; the local player comes once the online scene is in.</summary>
 		public NetworkClient StartHost()
 		{
 			OnStartHost();
 			StartServer();
 			client = new NetworkClient();
+			NetworkClient.active = host = true;
+			NetworkServer.ConnectLocalClient();
 			OnStartClient(client);
+			if (loading_scene == null) AddLocalPlayer();
 			return client;
 		}
 
@@ -214,15 +283,48 @@ namespace UnityEngine.Networking
 
 		public void StopServer()
 		{
-			if (!server_started) return;
+			if (!NetworkServer.active) return;
 			OnStopServer();
+			NetworkServer.Shutdown();
 			server_started = false;
+			loading_scene = null;
 		}
 
 		public void StopClient()
 		{
 			OnStopClient();
 			client = null;
+			NetworkClient.active = host = false;
+		}
+
+		// UNet finishes a server's scene change once the scene is in: it spawns the scene's network
+		// objects, calls OnServerSceneChanged, and the host's client adds its player.
+		void OnLevelWasLoaded(int level)
+		{
+			if (loading_scene == null || loading_scene != SceneManager.GetActiveScene().name) return;
+			var scene = loading_scene;
+			loading_scene = null;
+			NetworkServer.SpawnObjects();
+			OnServerSceneChanged(scene);
+			if (host) AddLocalPlayer();
+		}
+
+		void AddLocalPlayer()
+		{
+			if (playerPrefab == null || playerPrefab.GetComponent<NetworkIdentity>() == null)
+			{
+				Debug.LogError("The PlayerPrefab is empty or has no NetworkIdentity on the NetworkManager.");
+				return;
+			}
+			var player = Instantiate(playerPrefab, Vector3.zero, Quaternion.identity);
+			NetworkServer.Spawn(player.GetComponent<NetworkIdentity>(), true);
+		}
+
+		// The game (here: the world) ends: the roles it started end with it, without callbacks.
+		void OnDestroy()
+		{
+			if (server_started) NetworkServer.Shutdown();
+			if (client != null) NetworkClient.active = false;
 		}
 
 		public virtual void OnStartServer() { }

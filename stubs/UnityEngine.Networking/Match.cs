@@ -1,7 +1,8 @@
 // Unity engine stand-in written for this project: UNet's matchmaker API (NetworkMatch and its
 // requests and responses) in the form the game's scripts use. The matchmaker is kept in this
 // process: CreateMatch records the match and answers with its ids, ListMatches answers the
-// recorded ones. Answers arrive on the next frame, as a coroutine, like UNet's web requests.
+// recorded ones. A match lasts as long as the NetworkMatch that created it (its host's game).
+// Answers arrive on the next frame, as a coroutine, like UNet's web requests.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -65,6 +66,7 @@ namespace UnityEngine.Networking.Match
 		{
 			public MatchDesc desc;
 			public bool advertise;
+			public NetworkMatch owner;
 		}
 
 		// The matches created in this process, oldest first.
@@ -82,7 +84,7 @@ namespace UnityEngine.Networking.Match
 				currentSize = 1,
 				isPrivate = !string.IsNullOrEmpty(req.password),
 			};
-			matches.Add(new Record { desc = desc, advertise = req.advertise });
+			matches.Add(new Record { desc = desc, advertise = req.advertise, owner = this });
 			var response = new CreateMatchResponse
 			{
 				success = true,
@@ -109,6 +111,11 @@ namespace UnityEngine.Networking.Match
 			}
 			var response = new ListMatchResponse { success = true, extendedInfo = "", matches = found };
 			return StartCoroutine(Answer(callback, response));
+		}
+
+		void OnDestroy()
+		{
+			matches.RemoveAll(m => ReferenceEquals(m.owner, this));
 		}
 
 		static IEnumerator Answer<T>(ResponseDelegate<T> callback, T response)

@@ -1,0 +1,145 @@
+using System;
+using System.Collections.Generic;
+using UnityEngine;
+using Xunit;
+
+namespace Oblerio.Tests
+{
+	/// <summary>
+	/// A level as its scene holds the player: ground, a SpawnPoint, the body from PlayerBodySpawn and
+	/// the camera from GameCameraSpawn looking along +z from (0, 2, -4); the test's objects come after.
+	/// </summary>
+	static class Level
+	{
+		public static Player Load(Vector3 spawn_point, Action scene = null)
+		{
+			Player player = null;
+			Host.RegisterScene("Level", () =>
+			{
+				new GameObject("SpawnPoint") { tag = "SpawnPoint" }.transform.position = spawn_point;
+				var ground = new GameObject("Ground").AddComponent<BoxCollider>();
+				ground.transform.position = new Vector3(0f, -0.5f, 0f);
+				ground.size = new Vector3(80f, 1f, 80f);
+				Build.Add<PlayerBodySpawn>("PlayerBodySpawn", s => { s.transform.position = new Vector3(9f, 0f, 9f); s.Prefab = Body(); }).OnSpawn(p => player = p);
+				Build.Add<GameCameraSpawn>("GameCameraSpawn", s => { s.transform.position = new Vector3(0f, 2f, -4f); s.Type = CameraSpawn.CameraType.Standart; s.StandartPrefab = Camera(); });
+				if (scene != null) scene();
+			});
+			Host.LoadScene("Level");
+			Host.Step();
+			return player;
+		}
+
+		static GameObject Body()
+		{
+			var body = Host.Prefab("Player", typeof(Rigidbody), typeof(CapsuleCollider), typeof(Player), typeof(PlayerClientMove),
+				typeof(WeaponManagerLocal), typeof(PlayerSpawnPosition), typeof(AlignCamera));
+			body.tag = "Player";
+			var capsule = body.GetComponent<CapsuleCollider>();
+			capsule.center = Vector3.up;
+			var player = body.GetComponent<Player>();
+			player.BodyCollider = capsule;
+			player.BodyModel = Child(body, "Model", Vector3.zero, typeof(Animator)).transform;
+			var move = body.GetComponent<PlayerClientMove>();
+			move.Rigidbody = body.GetComponent<Rigidbody>();
+			move.Model = player.BodyModel.GetComponent<Animator>();
+			Set(move, "GroundedLayerMask", (LayerMask)1);
+			Set(body.GetComponent<PlayerSpawnPosition>(), "PlayerBody", body.transform);
+			var align = body.GetComponent<AlignCamera>();
+			align.CameraTarget = Child(body, "CameraTarget", new Vector3(0f, 1.5f, 0f)).transform;
+			align.ColliderRaycastRoot = Child(align.CameraTarget.gameObject, "RaycastRoot", new Vector3(1f, 0.5f, -3f), typeof(CameraColliderRaycastRoot)).GetComponent<CameraColliderRaycastRoot>();
+			align.Speed = 5f;
+			var shoot = body.GetComponent<WeaponManagerLocal>();
+			shoot.WeaponsPrefab = Host.Prefab("Weapons");
+			Child(shoot.WeaponsPrefab, "Rifle", Vector3.zero, typeof(AssaultRifle));
+			return body;
+		}
+
+		static GameObject Camera()
+		{
+			var root = Host.Prefab("PlayerCamera", typeof(StandardPlayerCamera));
+			var camera = root.GetComponent<StandardPlayerCamera>();
+			camera.Position = Child(root, "Position", Vector3.zero).transform;
+			camera.Direction = Child(camera.Position.gameObject, "Direction", Vector3.zero).transform;
+			Child(camera.Direction.gameObject, "Camera", Vector3.zero, typeof(Camera));
+			camera.Aim = Child(camera.Direction.gameObject, "Aim", new Vector3(0f, 0f, 100f), typeof(Aim)).transform;
+			camera.Aim.GetComponent<Aim>().CameraDirection = camera.Direction;
+			return root;
+		}
+
+		public static GameObject Child(GameObject parent, string name, Vector3 position, params Type[] components)
+		{
+			var go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			go.transform.localPosition = position;
+			foreach (var type in components) go.AddComponent(type);
+			return go;
+		}
+
+		static void Set(object target, string field, object value)
+		{
+			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
+		}
+	}
+
+	public class PlayerTests : WorldTest
+	{
+		[Fact]
+		public void Player_spawns_on_the_SpawnPoint_rides_the_platform_walks_off_lands_jumps_and_the_camera_and_aim_follow()
+		{
+			Rigidbody platform = null;
+			var player = Level.Load(new Vector3(0f, 1f, 0f), () =>
+			{
+				platform = Build.Add<Rigidbody>("Platform", p => { p.isKinematic = true; p.tag = "MovingPlatform"; p.transform.position = new Vector3(0f, 0.5f, 0f); p.transform.localScale = new Vector3(3f, 1f, 3f); }, typeof(BoxCollider));
+				Build.Add<BoxCollider>("Wall", w => { w.transform.position = new Vector3(0f, 0f, 30f); w.size = new Vector3(80f, 20f, 1f); });
+			});
+			var grounded = new List<bool>();
+			player.Move.IsGroundedChanged += grounded.Add;
+			Build.Near(new Vector3(0f, 1f, 0f), player.transform.position);
+
+			for (int i = 0; i < 60; i++) { platform.MovePosition(platform.position + new Vector3(0.03f, 0f, 0f)); Host.Step(); }
+			Assert.True(platform.position.x > 1.2f);
+			Build.Near(new Vector3(platform.position.x, 1f, 0f), player.transform.position, 0.1f);
+			Assert.Empty(grounded);
+
+			Host.Press(KeyCode.W);
+			Host.Run(0.3f);
+			Host.Release(KeyCode.W);
+			Host.Run(1f);
+			Assert.Equal(new[] { false, true }, grounded);
+			Assert.True(player.transform.position.z > 2f && Mathf.Abs(player.transform.position.y) < 0.05f, "walked to " + player.transform.position);
+
+			Host.Tap(KeyCode.Space);
+			Assert.True(Host.RunUntil(() => player.transform.position.y > 1f, 0.5f));
+			Assert.False(player.Move.IsGrounded);
+			Assert.True(Host.RunUntil(() => player.Move.IsGrounded, 2f));
+			Assert.Equal(0f, player.transform.position.y, 1);
+
+			Host.Run(1f);
+			var camera = player.Camera.Position.position - player.transform.position;
+			Assert.True(camera.z < -0.5f && camera.z > -1.5f && camera.y > 2f, "camera at " + camera);
+			Assert.Equal(30f - 0.5f - 0.1f, player.Camera.Aim.position.z, 1);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Theory]
+		[InlineData(45f, true)]
+		[InlineData(70f, false)]
+		public void Ground_check_takes_a_45_degree_slope_as_ground_but_not_a_70_degree_one(float angle, bool ground)
+		{
+			var tilt = Quaternion.Euler(angle, 0f, 0f);
+			Build.Add<BoxCollider>("Slope", s => { s.transform.rotation = tilt; s.transform.position = tilt * new Vector3(0f, -0.5f, 0f); s.size = new Vector3(20f, 1f, 20f); });
+			var move = Build.Add<LocalPlayerMoveStandard>("Body", m =>
+			{
+				m.transform.position = tilt * Vector3.up - Vector3.up;
+				m.GetComponent<SphereCollider>().radius = 1f;
+				m.GetComponent<SphereCollider>().center = Vector3.up;
+				m.HeadDirection = m.transform;
+				m.GroundedLayerMask = 1;
+			}, typeof(Rigidbody), typeof(SphereCollider));
+
+			Host.Step(3);
+			Assert.Equal(angle, Vector3.Angle(move.GroundNormal, Vector3.up), 0);
+			Assert.Equal(ground, move.IsGrounded);
+		}
+	}
+}
