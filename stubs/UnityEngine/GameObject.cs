@@ -62,7 +62,6 @@ namespace UnityEngine
 		internal IEnumerable<Component> live_components { get { return components.Where(c => !c.destroyed); } }
 
 		public T GetComponent<T>() { return live_components.OfType<T>().FirstOrDefault(); }
-		public Component GetComponent(Type type) { return live_components.FirstOrDefault(type.IsInstanceOfType); }
 		public T[] GetComponents<T>() { return live_components.OfType<T>().ToArray(); }
 
 		public T GetComponentInChildren<T>() { return GetComponentsInChildren<T>().FirstOrDefault(); }
@@ -130,7 +129,6 @@ namespace UnityEngine
 
 		public bool CompareTag(string tag) { return game_object.tag == tag; }
 		public T GetComponent<T>() { return game_object.GetComponent<T>(); }
-		public Component GetComponent(Type type) { return game_object.GetComponent(type); }
 		public T[] GetComponents<T>() { return game_object.GetComponents<T>(); }
 		public T GetComponentInChildren<T>() { return game_object.GetComponentInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>() { return game_object.GetComponentsInChildren<T>(); }
@@ -173,10 +171,7 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine) { World.StopCoroutines(this, c => c == routine); }
 		public void StopCoroutine(IEnumerator routine) { World.StopCoroutines(this, c => c.routine == routine); }
 		public void StopCoroutine(string methodName) { World.StopCoroutines(this, c => c.method_name == methodName); }
-		public void StopAllCoroutines() { World.StopCoroutines(this, c => true); }
 
 		public void Invoke(string methodName, float time) { World.Invoke(this, methodName, time); }
-		public void CancelInvoke() { World.invokes.RemoveAll(i => i.owner == this); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 }

@@ -76,7 +76,7 @@ namespace UnityEngine
 
 		public static void Release(KeyCode key)
 		{
-			if (Input.held.Remove(key)) Input.up.Add(key);
+			Input.held.Remove(key);
 		}
 
 		/// <summary>Presses the key for one frame.</summary>

@@ -35,7 +35,6 @@ namespace UnityEngine
 	{
 		internal static HashSet<KeyCode> held = new HashSet<KeyCode>();
 		internal static HashSet<KeyCode> down = new HashSet<KeyCode>();
-		internal static HashSet<KeyCode> up = new HashSet<KeyCode>();
 		internal static Dictionary<string, float> axes = new Dictionary<string, float>();
 		internal static string[] joysticks = new string[0];
 
@@ -63,7 +62,6 @@ namespace UnityEngine
 
 		public static bool GetKey(KeyCode key) { return any(held, key); }
 		public static bool GetKeyDown(KeyCode key) { return any(down, key); }
-		public static bool GetKeyUp(KeyCode key) { return any(up, key); }
 
 		public static float GetAxis(string axisName) { return GetAxisRaw(axisName); }
 
@@ -94,18 +92,15 @@ namespace UnityEngine
 
 		public static bool GetButton(string buttonName) { return button(buttonName).Any(GetKey); }
 		public static bool GetButtonDown(string buttonName) { return button(buttonName).Any(GetKeyDown); }
-		public static bool GetButtonUp(string buttonName) { return button(buttonName).Any(GetKeyUp); }
 
 		public static bool GetMouseButton(int button) { return GetKey(KeyCode.Mouse0 + button); }
 		public static bool GetMouseButtonDown(int button) { return GetKeyDown(KeyCode.Mouse0 + button); }
-		public static bool GetMouseButtonUp(int button) { return GetKeyUp(KeyCode.Mouse0 + button); }
 
 		public static string[] GetJoystickNames() { return (string[])joysticks.Clone(); }
 
 		internal static void EndFrame()
 		{
 			down.Clear();
-			up.Clear();
 		}
 
 		internal static void Reset()

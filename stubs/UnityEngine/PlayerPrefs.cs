@@ -60,7 +60,5 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue) { float v; return prefs.floats.TryGetValue(key, out v) ? v : defaultValue; }
 
 		public static bool HasKey(string key) { return prefs.strings.ContainsKey(key) || prefs.ints.ContainsKey(key) || prefs.floats.ContainsKey(key); }
-		public static void DeleteKey(string key) { remove(key); Save(); }
-		public static void DeleteAll() { store = new Store(); loaded_from = file; Save(); }
 	}
 }

@@ -113,8 +113,6 @@ namespace UnityEngine
 
 		public static bool genuine { get { return false; } }
 		public static bool genuineCheckAvailable { get { return false; } }
-		public static bool isPlaying { get { return true; } }
-		public static bool isEditor { get { return false; } }
 		public static ApplicationInstallMode installMode { get { return ApplicationInstallMode.Unknown; } }
 		public static ApplicationSandboxType sandboxType { get { return ApplicationSandboxType.NotSandboxed; } }
 		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }

@@ -7,9 +7,7 @@ using System.Linq;
 
 namespace UnityEngine
 {
-	public enum Space { World, Self }
-
-	public class Transform : Component, IEnumerable
+	public class Transform : Component
 	{
 		[NonSerialized] internal Transform parent_ref;
 		[NonSerialized] internal List<Transform> children = new List<Transform>();
@@ -20,7 +18,6 @@ namespace UnityEngine
 		public Vector3 localPosition { get { return local_position; } set { local_position = value; } }
 		public Quaternion localRotation { get { return local_rotation; } set { local_rotation = value; } }
 		public Vector3 localScale { get { return local_scale; } set { local_scale = value; } }
-		public Vector3 localEulerAngles { get { return local_rotation.eulerAngles; } set { local_rotation = Quaternion.Euler(value); } }
 
 		public Vector3 position
 		{
@@ -100,25 +97,13 @@ namespace UnityEngine
 		public Vector3 TransformDirection(Vector3 direction) { return rotation * direction; }
 		public Vector3 InverseTransformDirection(Vector3 direction) { return Quaternion.Inverse(rotation) * direction; }
 
-		public void LookAt(Transform target) { LookAt(target.position, Vector3.up); }
-		public void LookAt(Vector3 worldPosition) { LookAt(worldPosition, Vector3.up); }
-
 		public void LookAt(Vector3 worldPosition, Vector3 worldUp)
 		{
 			var dir = worldPosition - position;
 			if (dir.sqrMagnitude > 0) rotation = Quaternion.LookRotation(dir, worldUp);
 		}
 
-		public void Rotate(Vector3 eulers) { Rotate(eulers, Space.Self); }
-
-		public void Rotate(Vector3 eulers, Space relativeTo)
-		{
-			var q = Quaternion.Euler(eulers);
-			if (relativeTo == Space.Self) local_rotation = local_rotation * q;
-			else rotation = q * rotation;
-		}
-
-		public void Translate(Vector3 translation) { position += rotation * translation; }
+		public void Rotate(Vector3 eulers) { local_rotation = local_rotation * Quaternion.Euler(eulers); }
 
 		public Transform Find(string name)
 		{
@@ -132,8 +117,6 @@ namespace UnityEngine
 		}
 
 		public Transform FindChild(string name) { return Find(name); }
-
-		public IEnumerator GetEnumerator() { return children.ToList().GetEnumerator(); }
 	}
 
 	public class RectTransform : Transform
