@@ -6,7 +6,7 @@ namespace Oblerio
     public enum HitSourceType
     {
         PlayerShoot,
-        Gun,
+        Gun = PlayerShoot,
         Melee,
     }
 }

@@ -20,6 +20,10 @@ namespace Oblerio
 
         private void Start() {
             net = GetComponent<NetworkObject>();
+            net.AddMessageHandler(NetworkMessageType.RemoteSpawn, OnRemoteSpawn);
+            net.AddMessageHandler(NetworkMessageType.PickupRequest, OnPickupRequest);
+            net.AddMessageHandler(NetworkMessageType.PickupCommit, OnPickupCommit);
+            net.AddMessageHandler(NetworkMessageType.PickupReject, OnPickupReject);
             FindObjectOfType<SingleLevelNetworkManager>().OnPlayerConnected += OnRemoteConnected;
         }
 
@@ -64,6 +68,8 @@ namespace Oblerio
         private void OnPickupRequest(NetworkConnection cn, NetworkMessageType type, TpsNetworkReader reader) {
             var uid = reader.ReadInt32();
             if (SpawnedObject != null && SpawnedObject.Owner == null && SpawnedObject.uid.Value == uid) {
+                send(NetworkMessageType.PickupCommit, SpawnedObject.uid, cn);
+                send(NetworkMessageType.PickupReject, SpawnedObject.uid, null);
                 SoundManager.Play(PickupSound, SpawnedObject.transform.position);
                 Destroy(SpawnedObject.gameObject);
                 SpawnedObject = null;
@@ -121,6 +127,15 @@ namespace Oblerio
 
       
         private void send_spawn_message(NetworkConnection cn) {
+            send(NetworkMessageType.RemoteSpawn, SpawnedObject.uid, cn);
+        }
+
+
+        private void send(NetworkMessageType type, NetUid uid, NetworkConnection cn) {
+            var writer = net.InitWriter(type);
+            writer.Write(uid);
+            if (cn == null) net.SendReliable(writer.AsArray());
+            else net.SendReliable(cn.id, writer.AsArray());
         }
 
 
@@ -130,10 +145,13 @@ namespace Oblerio
 
             if (obj.Owner == null) {
                 AddAmmo();
+                send(NetworkMessageType.PickupReject, obj.uid, null);
 
                 SoundManager.Play(PickupSound, pickup.transform.position);
                 Destroy(SpawnedObject.gameObject);
                 SpawnedObject = null;
+            } else {
+                send(NetworkMessageType.PickupRequest, obj.uid, obj.Owner);
             }
         }
     }

@@ -61,6 +61,8 @@ namespace Oblerio
 			HostTopology topology = new HostTopology (config, 10);
 			socketId = NetworkTransport.AddHost (topology, socketPort);
 			uid = new NetUid ();
+			AddMessageHandler (NetworkMessageType.ServerOn, OnServerOn);
+			AddMessageHandler (NetworkMessageType.ServerOff, OnServerOff);
 			inited = true;
 		}
 

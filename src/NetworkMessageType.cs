@@ -39,5 +39,10 @@ namespace Oblerio
         // Physics crates.
         BoxPosition,
         BoxApplyHit,
+
+        // Shared scores (NetworkScores) and ammo spawns (NetworkAmmoSpawner).
+        InitScores,
+        UpdateScores,
+        RemoteSpawn,
     }
 }

@@ -21,6 +21,8 @@ namespace Oblerio
 			CreateScore (player.uid.Value, player.PlayerName);
 
 			net = GetComponent<NetworkObject> ();
+			net.AddMessageHandler (NetworkMessageType.InitScores, OnInitScores);
+			net.AddMessageHandler (NetworkMessageType.UpdateScores, OnUpdateScores);
 			manager = FindObjectOfType<SingleLevelNetworkManager> ();
 
 			manager.OnConnection += OnConnection;
@@ -80,6 +82,10 @@ namespace Oblerio
 				item.update++;
 			}
 
+			var writer = net.InitWriter (NetworkMessageType.UpdateScores);
+			item.Serialize (writer);
+			net.SendReliable (writer.AsArray ());
+
 			HudLogCanvas.Write ("SCORE: " + item.score.ToString () + "/" + ScoreLimit.ToString (), 4);
 
 			if (item.score < ScoreLimit)
@@ -104,6 +110,9 @@ namespace Oblerio
 
 		void OnConnection (NetworkManager manager, NetworkConnection connection)
 		{
+			var writer = net.InitWriter (NetworkMessageType.InitScores);
+			scores.Serialize (writer);
+			net.SendReliable (connection.id, writer.AsArray ());
 		}
 
 		void OnInitScores (NetworkConnection cn, NetworkMessageType message_type, TpsNetworkReader reader)

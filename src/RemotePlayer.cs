@@ -42,6 +42,10 @@ namespace Oblerio
             RemoteCurrent.velocity = rb.velocity;
 
             RemotePrev.CopyFrom(RemoteCurrent);
+            AddMessageHandler(NetworkMessageType.PlayerPosition, OnPlayerPosition);
+            AddMessageHandler(NetworkMessageType.PlayerDead, OnPlayerDead);
+            AddMessageHandler(NetworkMessageType.PlayerRespawn, OnPlayerRespawn);
+            AddMessageHandler(NetworkMessageType.PlayerGrounded, OnPlayerGrounded);
         }
 
 

@@ -29,6 +29,7 @@ namespace Oblerio
 		void Start ()
 		{
 			InitNetworkManager ();
+			AddMessageHandler (NetworkMessageType.PlayerSpawn, OnPlayerSpawn);
 			StartCoroutine (StartBroadcast ());
 		}
 
