@@ -558,10 +558,6 @@ namespace UnityEngine.Networking.Types
 
 	public class NetworkAccessToken
 	{
-		readonly string token;
-
-		public NetworkAccessToken(string strArray) { token = strArray; }
-
-		public string GetByteString() { return token; }
+		public NetworkAccessToken(string strArray) { }
 	}
 }

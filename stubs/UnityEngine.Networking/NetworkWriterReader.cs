@@ -133,7 +133,6 @@ namespace UnityEngine.Networking
 			reader = new BinaryReader(new MemoryStream(buffer, false), utf8);
 		}
 
-		public short ReadInt16() { return reader.ReadInt16(); }
 		public int ReadInt32() { return reader.ReadInt32(); }
 		public long ReadInt64() { return reader.ReadInt64(); }
 		public float ReadSingle() { return reader.ReadSingle(); }
@@ -186,7 +185,5 @@ namespace UnityEngine.Networking
 			float w = reader.ReadSingle();
 			return new Quaternion(x, y, z, w);
 		}
-
-		public NetworkInstanceId ReadNetworkId() { return new NetworkInstanceId(ReadPackedUInt32()); }
 	}
 }

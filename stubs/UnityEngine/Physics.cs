@@ -232,7 +232,6 @@ namespace UnityEngine
 
 		public void WakeUp() { sleeping = false; }
 
-		public bool IsSleeping() { return sleeping; }
 
 		/// <summary>Whether contacts can push this body (an awake, non-kinematic body).</summary>
 		internal float inverse_mass { get { return isKinematic || sleeping ? 0f : 1f / (mass > 0f ? mass : 1f); } }
@@ -294,7 +293,6 @@ namespace UnityEngine
 	{
 		public const int IgnoreRaycastLayer = 1 << 2;
 		public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-		public const int AllLayers = ~0;
 		/// <summary>Colliders closer than this count as touching, so a resting body stays in contact.</summary>
 		const float ContactOffset = 0.01f;
 		/// <summary>Unity's default material friction, the same for every pair.</summary>

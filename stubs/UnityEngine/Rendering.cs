@@ -173,12 +173,6 @@ namespace UnityEngine
 		// Unity's default line: two points from the origin one unit forward.
 		Vector3[] positions = { new Vector3(0f, 0f, 0f), new Vector3(0f, 0f, 1f) };
 
-		public int positionCount
-		{
-			get { return positions.Length; }
-			set { Array.Resize(ref positions, Math.Max(0, value)); }
-		}
-
 		public void SetPosition(int index, Vector3 position)
 		{
 			if (index < 0 || index >= positions.Length)
@@ -204,7 +198,6 @@ namespace UnityEngine
 	{
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		/// <summary>The normalized viewport rectangle on the screen.</summary>
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 

@@ -40,11 +40,6 @@ namespace UnityEngine.Events
 			if (call != null) listeners.Add(call);
 		}
 
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			listeners.Remove(call);
-		}
-
 		/// <summary>Calls the listeners in the order they were added; changes made by a listener
 		/// take effect on the next Invoke.</summary>
 		public void Invoke(T0 arg0)
