@@ -1,5 +1,4 @@
 using System;
-using System.Reflection;
 using UnityEngine;
 
 namespace Oblerio.Tests
@@ -41,8 +40,8 @@ namespace Oblerio.Tests
 			var move = body.GetComponent<PlayerClientMove>();
 			move.Rigidbody = body.GetComponent<Rigidbody>();
 			move.Model = player.BodyModel.GetComponent<Animator>();
-			Set(move, "GroundedLayerMask", (LayerMask)1);
-			Set(body.GetComponent<PlayerSpawnPosition>(), "PlayerBody", body.transform);
+			WorldTest.Set(move, "GroundedLayerMask", (LayerMask)1);
+			WorldTest.Set(body.GetComponent<PlayerSpawnPosition>(), "PlayerBody", body.transform);
 
 			var shoot = body.GetComponent<WeaponManagerLocal>();
 			shoot.BulletSpawnPosition = Child(body, "BulletSpawnPosition", new Vector3(0.3f, 1.4f, 0.6f)).transform;
@@ -75,7 +74,7 @@ namespace Oblerio.Tests
 			return line;
 		}
 
-		static GameObject Camera()
+		public static GameObject Camera()
 		{
 			var root = Host.Prefab("PlayerCamera", typeof(StandardPlayerCamera));
 			var camera = root.GetComponent<StandardPlayerCamera>();
@@ -94,11 +93,6 @@ namespace Oblerio.Tests
 			go.transform.localPosition = position;
 			foreach (var type in components) go.AddComponent(type);
 			return go;
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
 		}
 	}
 }

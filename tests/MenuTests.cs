@@ -19,12 +19,12 @@ namespace Oblerio.Tests
 			{
 				var camera = Host.Prefab("Camera", typeof(StandardPlayerCamera));
 				var rig = camera.GetComponent<StandardPlayerCamera>();
-				rig.Position = Level.Child(camera, "Position", Vector3.zero).transform;
-				rig.Direction = Level.Child(rig.Position.gameObject, "Direction", Vector3.zero, typeof(Camera)).transform;
-				rig.Aim = Level.Child(rig.Direction.gameObject, "Aim", new Vector3(0f, 0f, 100f)).transform;
+				rig.Position = Arena.Child(camera, "Position", Vector3.zero).transform;
+				rig.Direction = Arena.Child(rig.Position.gameObject, "Direction", Vector3.zero, typeof(Camera)).transform;
+				rig.Aim = Arena.Child(rig.Direction.gameObject, "Aim", new Vector3(0f, 0f, 100f)).transform;
 				var root = Host.Prefab("MainMenuCamera", typeof(AlignMenuCamera));
 				root.GetComponent<AlignMenuCamera>().Speed = speed;
-				var spawn = Level.Child(root, "MenuCameraSpawn", Vector3.zero, typeof(MenuCameraSpawn)).GetComponent<MenuCameraSpawn>();
+				var spawn = Arena.Child(root, "MenuCameraSpawn", Vector3.zero, typeof(MenuCameraSpawn)).GetComponent<MenuCameraSpawn>();
 				spawn.Type = CameraSpawn.CameraType.Standart;
 				spawn.StandartPrefab = camera;
 				Build.Add<MainMenuCameraSpawn>("MainMenuCameraSpawn", s => s.Prefab = root).OnSpawn(go => align = go.GetComponent<AlignMenuCamera>());
@@ -51,7 +51,7 @@ namespace Oblerio.Tests
 			var align = Menu(() => start = Button<StartGameButton>("Start", new Vector3(0f, 0f, 5f), b =>
 			{
 				b.Level = "Tutor2-07";
-				Level.Child(b.gameObject, "Time", Vector3.zero, typeof(Text));
+				Arena.Child(b.gameObject, "Time", Vector3.zero, typeof(Text));
 			}));
 
 			Host.Run(1f);

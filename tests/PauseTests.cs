@@ -13,12 +13,12 @@ namespace Oblerio.Tests
 		Player Load<T>() where T : PauseMenu
 		{
 			var prefab = Host.Prefab("PauseMenu", typeof(T), typeof(AlignMenuCamera));
-			Level.Child(prefab, "UnpauseButton", new Vector3(0f, 0f, 5f), typeof(Image), typeof(BoxCollider), typeof(UnpauseMenuButton));
+			Arena.Child(prefab, "UnpauseButton", new Vector3(0f, 0f, 5f), typeof(Image), typeof(BoxCollider), typeof(UnpauseMenuButton));
 			var camera = Host.Prefab("MenuCamera", typeof(StandardPlayerCamera));
 			var rig = camera.GetComponent<StandardPlayerCamera>();
-			rig.Position = Level.Child(camera, "Position", Vector3.zero).transform;
-			rig.Direction = Level.Child(rig.Position.gameObject, "Direction", Vector3.zero, typeof(Camera)).transform;
-			var spawn = Level.Child(prefab, "MenuCameraSpawn", Vector3.zero, typeof(MenuCameraSpawn)).GetComponent<MenuCameraSpawn>();
+			rig.Position = Arena.Child(camera, "Position", Vector3.zero).transform;
+			rig.Direction = Arena.Child(rig.Position.gameObject, "Direction", Vector3.zero, typeof(Camera)).transform;
+			var spawn = Arena.Child(prefab, "MenuCameraSpawn", Vector3.zero, typeof(MenuCameraSpawn)).GetComponent<MenuCameraSpawn>();
 			spawn.Type = CameraSpawn.CameraType.Standart;
 			spawn.StandartPrefab = camera;
 			var player = Level.Load(Vector3.zero, () =>

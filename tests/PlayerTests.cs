@@ -21,7 +21,7 @@ namespace Oblerio.Tests
 				ground.transform.position = new Vector3(0f, -0.5f, 0f);
 				ground.size = new Vector3(80f, 1f, 80f);
 				Build.Add<PlayerBodySpawn>("PlayerBodySpawn", s => { s.transform.position = new Vector3(9f, 0f, 9f); s.Prefab = Body(); }).OnSpawn(p => player = p);
-				Build.Add<GameCameraSpawn>("GameCameraSpawn", s => { s.transform.position = new Vector3(0f, 2f, -4f); s.Type = CameraSpawn.CameraType.Standart; s.StandartPrefab = Camera(); });
+				Build.Add<GameCameraSpawn>("GameCameraSpawn", s => { s.transform.position = new Vector3(0f, 2f, -4f); s.Type = CameraSpawn.CameraType.Standart; s.StandartPrefab = Arena.Camera(); });
 				if (scene != null) scene();
 			});
 			Host.LoadScene("Level");
@@ -38,46 +38,20 @@ namespace Oblerio.Tests
 			capsule.center = Vector3.up;
 			var player = body.GetComponent<Player>();
 			player.BodyCollider = capsule;
-			player.BodyModel = Child(body, "Model", Vector3.zero, typeof(Animator)).transform;
+			player.BodyModel = Arena.Child(body, "Model", Vector3.zero, typeof(Animator)).transform;
 			var move = body.GetComponent<PlayerClientMove>();
 			move.Rigidbody = body.GetComponent<Rigidbody>();
 			move.Model = player.BodyModel.GetComponent<Animator>();
-			Set(move, "GroundedLayerMask", (LayerMask)1);
-			Set(body.GetComponent<PlayerSpawnPosition>(), "PlayerBody", body.transform);
+			WorldTest.Set(move, "GroundedLayerMask", (LayerMask)1);
+			WorldTest.Set(body.GetComponent<PlayerSpawnPosition>(), "PlayerBody", body.transform);
 			var align = body.GetComponent<AlignCamera>();
-			align.CameraTarget = Child(body, "CameraTarget", new Vector3(0f, 1.5f, 0f)).transform;
-			align.ColliderRaycastRoot = Child(align.CameraTarget.gameObject, "RaycastRoot", new Vector3(1f, 0.5f, -3f), typeof(CameraColliderRaycastRoot)).GetComponent<CameraColliderRaycastRoot>();
+			align.CameraTarget = Arena.Child(body, "CameraTarget", new Vector3(0f, 1.5f, 0f)).transform;
+			align.ColliderRaycastRoot = Arena.Child(align.CameraTarget.gameObject, "RaycastRoot", new Vector3(1f, 0.5f, -3f), typeof(CameraColliderRaycastRoot)).GetComponent<CameraColliderRaycastRoot>();
 			align.Speed = 5f;
 			var shoot = body.GetComponent<WeaponManagerLocal>();
 			shoot.WeaponsPrefab = Host.Prefab("Weapons");
-			Child(shoot.WeaponsPrefab, "Rifle", Vector3.zero, typeof(AssaultRifle));
+			Arena.Child(shoot.WeaponsPrefab, "Rifle", Vector3.zero, typeof(AssaultRifle));
 			return body;
-		}
-
-		static GameObject Camera()
-		{
-			var root = Host.Prefab("PlayerCamera", typeof(StandardPlayerCamera));
-			var camera = root.GetComponent<StandardPlayerCamera>();
-			camera.Position = Child(root, "Position", Vector3.zero).transform;
-			camera.Direction = Child(camera.Position.gameObject, "Direction", Vector3.zero).transform;
-			Child(camera.Direction.gameObject, "Camera", Vector3.zero, typeof(Camera));
-			camera.Aim = Child(camera.Direction.gameObject, "Aim", new Vector3(0f, 0f, 100f), typeof(Aim)).transform;
-			camera.Aim.GetComponent<Aim>().CameraDirection = camera.Direction;
-			return root;
-		}
-
-		public static GameObject Child(GameObject parent, string name, Vector3 position, params Type[] components)
-		{
-			var go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			go.transform.localPosition = position;
-			foreach (var type in components) go.AddComponent(type);
-			return go;
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(target, value);
 		}
 	}
 

@@ -31,7 +31,7 @@ namespace Oblerio.Tests
 		}
 
 		/// <summary>Sets a field as the inspector would, private [SerializeField] ones included.</summary>
-		protected static void Set(object target, string field, object value)
+		internal static void Set(object target, string field, object value)
 		{
 			for (var t = target.GetType(); t != null; t = t.BaseType)
 			{
