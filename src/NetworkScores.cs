@@ -95,11 +95,11 @@ namespace Oblerio
 				{
 					OnUpdated (this);
 				}
-
-				AnalyticsApi.LogEvent (name, "deathmatch.win");
 			}
 			else
 			{
+				AnalyticsApi.LogEvent (name, "deathmatch.win");
+
 				scores.Reset ();
 				if (OnWinner != null)
 				{

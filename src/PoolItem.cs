@@ -65,6 +65,7 @@ namespace Oblerio
         public virtual void Release()
         {
             is_active = false;
+            CancelInvoke("Release");
 
             gameObject.SetActive(false);
         }

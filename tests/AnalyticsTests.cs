@@ -124,14 +124,17 @@ namespace Oblerio.Tests
 		public void Only_the_first_instance_lives_and_events_before_it_are_dropped()
 		{
 			AnalyticsApi.LogEvent("Test", "too.early");
-			var first = Analytics();
-			var second = Analytics();
+			Host.RegisterScene("Menu", () => Analytics());
+			Host.LoadScene("Menu");
+			var first = UnityEngine.Object.FindObjectOfType<AnalyticsApi>();
 			Host.Step();
-			Assert.True(first != null);
-			Assert.True(second == null);
-			RunUntilReceived(1);
-			Host.Run(0.5f);
-			Assert.Equal(new[] { "app.start" }, received.Select(Event));
+			Host.LoadScene("Menu");
+			Host.Step(2);
+			Assert.Same(first, UnityEngine.Object.FindObjectOfType<AnalyticsApi>());
+			Assert.Single(UnityEngine.Object.FindObjectsOfType<AnalyticsApi>());
+			AnalyticsApi.LogEvent("Test", "after");
+			RunUntilReceived(2);
+			Assert.Equal(new[] { "app.start", "after" }, received.Select(Event));
 		}
 
 		[Fact]

@@ -195,6 +195,19 @@ namespace Oblerio.Tests
 		}
 
 		[Fact]
+		public void Own_score_logs_the_win_once_when_it_reaches_the_limit()
+		{
+			Deathmatch(() => Build.Add<AnalyticsApi>("Analytics", a => { a.LogToConsole = true; a.GetComponent<ServerApi>().ApiPath = "http://127.0.0.1:1/api/1"; }, typeof(ServerApi)));
+			var scores = Object.FindObjectOfType<NetworkScores>();
+			Func<int> wins = () => Host.Log.Count(l => l == "[AnalyticsApi] deathmatch.win");
+			scores.AddScore();
+			scores.AddScore();
+			Assert.Equal(0, wins());
+			scores.AddScore();
+			Assert.Equal(1, wins());
+		}
+
+		[Fact]
 		public void Ammo_pickup_is_settled_by_its_owner_both_ways()
 		{
 			var peer = Peer("127.0.0.2");

@@ -115,5 +115,18 @@ namespace Oblerio.Tests
 			Assert.Equal(angle, Vector3.Angle(move.GroundNormal, Vector3.up), 0);
 			Assert.Equal(ground, move.IsGrounded);
 		}
+
+		[Fact]
+		public void Single_player_spawn_removes_the_network_and_timer_parts_before_they_start()
+		{
+			var prefab = Host.Prefab("Player", typeof(Rigidbody), typeof(NetworkObject), typeof(LocalPlayerHead), typeof(LocalGamePlayer), typeof(TimerHud));
+			prefab.GetComponent<TimerHud>().Text = Arena.Child(prefab, "TimerText", Vector3.zero, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+			GameObject player = null;
+			Host.RegisterScene("Level", () => Build.Add<PlayerSpawn>("PlayerSpawn", s => s.PrefabVR = prefab).OnSpawn(p => player = p));
+			Host.LoadScene("Level");
+			Host.Step(3);
+			Assert.Empty(Host.Exceptions);
+			Assert.True(player.GetComponent<NetworkObject>() == null && player.GetComponentInChildren<UnityEngine.UI.Text>() == null);
+		}
 	}
 }

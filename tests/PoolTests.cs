@@ -42,16 +42,23 @@ namespace Oblerio.Tests
 		}
 
 		[Fact]
-		public void Scene_change_releases_every_pool_item_and_keeps_the_pool()
+		public void Scene_change_releases_every_pool_item_and_keeps_the_pool_and_a_reused_item_its_new_timeout()
 		{
-			Build.Add<PoolManager>("Pool", p => p.Prefabs = new[] { Host.Prefab("Crate", typeof(PoolItem)) });
+			var crate = Host.Prefab("Crate", typeof(AutoReleasePoolItem));
+			crate.GetComponent<AutoReleasePoolItem>().Timeout = 1.5f;
+			Build.Add<PoolManager>("Pool", p => p.Prefabs = new[] { crate });
 			Host.RegisterScene("Next", () => { });
 			var items = new[] { PoolManager.Pool("Crate", Vector3.zero, Quaternion.identity), PoolManager.Pool("Crate", Vector3.one, Quaternion.identity) };
 			Game.ChangeScene("Next");
 			Host.Step();
 			Assert.Equal("Next", Application.loadedLevelName);
 			Assert.All(items, i => Assert.False(i.IsActive || i.gameObject.activeSelf));
-			Assert.Same(items[0], PoolManager.Pool("Crate"));
+			Host.Run(1f);
+			Assert.Same(items[0], PoolManager.Pool("Crate", Vector3.zero, Quaternion.identity));
+			Host.Run(1f);
+			Assert.True(items[0].IsActive);
+			Host.Run(0.6f);
+			Assert.False(items[0].IsActive);
 		}
 
 		[Fact]

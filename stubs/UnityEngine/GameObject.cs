@@ -173,5 +173,6 @@ namespace UnityEngine
 		public void StopCoroutine(string methodName) { World.StopCoroutines(this, c => c.method_name == methodName); }
 
 		public void Invoke(string methodName, float time) { World.Invoke(this, methodName, time); }
+		public void CancelInvoke(string methodName) { World.invokes.RemoveAll(i => i.owner == this && i.method == methodName); }
 	}
 }

@@ -191,19 +191,19 @@ namespace UnityEngine
 					in_fixed_update = true;
 					try
 					{
-						foreach (var b in running_behaviours()) if (b.started && b.isActiveAndEnabled) Call(b, "FixedUpdate");
+						foreach (var b in running_behaviours()) if (b.started && b.isActiveAndEnabled && !doomed(b)) Call(b, "FixedUpdate");
 						if (FixedStep != null) FixedStep();
 					}
 					finally { in_fixed_update = false; }
 				}
 			}
 
-			foreach (var b in running_behaviours()) if (b.started && b.isActiveAndEnabled) Call(b, "Update");
+			foreach (var b in running_behaviours()) if (b.started && b.isActiveAndEnabled && !doomed(b)) Call(b, "Update");
 
 			ResumeCoroutines();
 			RunInvokes();
 
-			foreach (var b in running_behaviours()) if (b.started && b.isActiveAndEnabled) Call(b, "LateUpdate");
+			foreach (var b in running_behaviours()) if (b.started && b.isActiveAndEnabled && !doomed(b)) Call(b, "LateUpdate");
 			foreach (var b in running_behaviours()) if (b.isActiveAndEnabled) Call(b, "OnGUI");
 			GUILayout.EndFrame();
 			Render();
@@ -220,11 +220,23 @@ namespace UnityEngine
 				if (pending.Count == 0) return;
 				foreach (var b in pending)
 				{
-					if (b.started || !b.isActiveAndEnabled) continue;
+					if (b.started || !b.isActiveAndEnabled || doomed(b)) continue;
 					b.started = true;
 					Call(b, "Start");
 				}
 			}
+		}
+
+		// A behaviour whose destroy (or its object's, or a parent's) is due gets no Start and no updates, as in Unity.
+		static bool doomed(Behaviour b)
+		{
+			foreach (var p in pending_destroy)
+			{
+				if (p.Value > Time.time) continue;
+				if (p.Key == (object)b) return true;
+				for (var t = b.transform; t != null; t = t.parent_ref) if (p.Key == (object)t.gameObject) return true;
+			}
+			return false;
 		}
 
 		static void Render()
