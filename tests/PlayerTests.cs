@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using UnityEngine.UI;
 using Xunit;
 
 namespace Oblerio.Tests
@@ -120,13 +121,13 @@ namespace Oblerio.Tests
 		public void Single_player_spawn_removes_the_network_and_timer_parts_before_they_start()
 		{
 			var prefab = Host.Prefab("Player", typeof(Rigidbody), typeof(NetworkObject), typeof(LocalPlayerHead), typeof(LocalGamePlayer), typeof(TimerHud));
-			prefab.GetComponent<TimerHud>().Text = Arena.Child(prefab, "TimerText", Vector3.zero, typeof(UnityEngine.UI.Text)).GetComponent<UnityEngine.UI.Text>();
+			prefab.GetComponent<TimerHud>().Text = Arena.Child(prefab, "TimerText", Vector3.zero, typeof(Text)).GetComponent<Text>();
 			GameObject player = null;
 			Host.RegisterScene("Level", () => Build.Add<PlayerSpawn>("PlayerSpawn", s => s.PrefabVR = prefab).OnSpawn(p => player = p));
 			Host.LoadScene("Level");
 			Host.Step(3);
 			Assert.Empty(Host.Exceptions);
-			Assert.True(player.GetComponent<NetworkObject>() == null && player.GetComponentInChildren<UnityEngine.UI.Text>() == null);
+			Assert.True(player.GetComponent<NetworkObject>() == null && player.GetComponentInChildren<Text>() == null);
 		}
 	}
 }

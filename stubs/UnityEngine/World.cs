@@ -216,7 +216,7 @@ namespace UnityEngine
 		{
 			for (int pass = 0; pass < 10; pass++)
 			{
-				var pending = running_behaviours().Where(b => !b.started).ToList();
+				var pending = running_behaviours().Where(b => !b.started && !doomed(b)).ToList();
 				if (pending.Count == 0) return;
 				foreach (var b in pending)
 				{
