@@ -80,7 +80,7 @@ namespace Oblerio {
         {
             target_pos = CameraTarget.position +
                         Vector3.up * Height +
-                        Player.Camera.Direction.right * (ColliderRaycastRoot.RightFree ? Offset : -Offset) +
+                        Player.Camera.Direction.right * (ColliderRaycastRoot == null || ColliderRaycastRoot.RightFree ? Offset : -Offset) +
                         Player.Camera.Direction.forward * Distance * -1f;
 
         }

@@ -41,7 +41,7 @@ namespace Oblerio
 
                 //Shoot ray from newPivot to all cached positions
                 Ray ray = new Ray(new_Pivot, pos - new_Pivot);
-                if (!Physics.Raycast(ray, out hit, pos_list[i].magnitude))
+                if (!Physics.Raycast(ray, out hit, Vector3.Distance(pivot, pos_list[i])))
                 {
                     transform.localPosition = pos_list[i]; //If the ray doesn't hit, set the camera correspondingly and...
                     break; //...break out of the loop to prevent overwriting it

@@ -39,6 +39,7 @@ namespace Oblerio
                 Image.transform.position = Vector3.Lerp(from_pos, to_pos, i);
                 yield return null;
             }
+            Image.transform.position = to_pos;
             if (deactivate) Image.gameObject.SetActive(false);
         }
 

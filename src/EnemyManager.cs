@@ -67,6 +67,12 @@ namespace Oblerio
         {
             Vector3 target = TargetToPlayer ? player.transform.position : EnemyTarget.position;
 
+            if (!Array.Exists(spawn_points, p => Vector3.Distance(target, p) >= 20))
+            {
+                Invoke("Spawn", 5);
+                return;
+            }
+
             Vector3 spawn_point = spawn_points[UnityEngine.Random.Range(0, spawn_points.Length)];
 
             while (Vector3.Distance(target, spawn_point) < 20)

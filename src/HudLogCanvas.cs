@@ -30,7 +30,7 @@ namespace Oblerio
             yield return null;
             sort_list();
 
-            if (Instance.rows.Count > MessageLimit) {
+            while (Instance.rows.Count > MessageLimit) {
                 var last_row = Instance.rows[MessageLimit];
                 Destroy(last_row.gameObject);
                 Instance.rows.Remove(last_row);

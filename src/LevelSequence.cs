@@ -37,12 +37,12 @@ public class LevelSequence : MonoBehaviour
         }
 
         // Finds the loaded scene by name and loads the entry after it; with a three-entry list and
-        // the second scene loaded, i is 1 and index 2 is loaded.
+        // the second scene loaded, i is 1 and index 2 is loaded. After the last entry comes the first.
         for(int i = 0; i < levels.Length; i++)
         {
             if(levels[i] == Application.loadedLevelName)
             {
-                SceneManager.LoadScene(levels[i + 1]);
+                SceneManager.LoadScene(levels[(i + 1) % levels.Length]);
                 return;
             }
         }

@@ -22,9 +22,9 @@ public class LocalPlayerMoveStandard : LocalPlayerMove
         // impulse every physics step.
         Rb.AddForce(direction2 * ForceScale / 10000f, ForceMode.Impulse);
 
-        if(jump_force1 > 0)
+        if(IsGrounded && jump_force1 > 0)
         {
-            // Each counted press adds 300 units of upward force.
+            // Each counted press on the ground adds 300 units of upward force.
             Rb.AddForce(Vector3.up * jump_force1 * 300f);
         }
 

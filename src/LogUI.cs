@@ -23,6 +23,7 @@ namespace Oblerio
 			{
 				instance.text.text = msg + "\n" + instance.text.text;
 			}
+			cache.Clear();
 		}
 
 		public static void Write(object obj)

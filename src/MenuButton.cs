@@ -81,6 +81,7 @@ namespace Oblerio
                 image.color = Color.Lerp(from, to, i);
                 yield return null;
             }
+            image.color = to;
         }
 
         IEnumerator zoom(Vector3 to_pos)
@@ -91,6 +92,7 @@ namespace Oblerio
                 transform.position = Vector3.Lerp(from_pos, to_pos, i);
                 yield return null;
             }
+            transform.position = to_pos;
         }
 
         protected virtual void OnClick()

@@ -1,6 +1,6 @@
 /*
  * Scrolls the renderer's main texture by Speed units per second using GameTime.Delta, also in edit
- * mode. Reading .material gives this renderer its own material instance.
+ * mode. Reading .material gives this renderer its own material instance, which OnDestroy destroys.
  */
 using UnityEngine;
 
@@ -24,6 +24,11 @@ public class OffsetTexture : MonoBehaviour {
             mat.mainTextureOffset.x + Speed.x * GameTime.Delta,
             mat.mainTextureOffset.y + Speed.y * GameTime.Delta
         );
+    }
+
+    void OnDestroy()
+    {
+        DestroyImmediate(mat);
     }
 }
 }

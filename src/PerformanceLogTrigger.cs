@@ -25,7 +25,7 @@ public class PerformanceLogTrigger : MonoBehaviour {
     {
         // Skipped when no LensCorrectionManager instance exists, because its enabled state is part
         // of the logged event.
-        if (!other.CompareTag("Player") || coroutine != null || LensCorrectionManager.Instance == null)
+        if (!enabled || !other.CompareTag("Player") || coroutine != null || LensCorrectionManager.Instance == null)
             return;
 
         coroutine = StartCoroutine(log());

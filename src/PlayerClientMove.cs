@@ -175,16 +175,19 @@ namespace Oblerio
             Vector3 velocity = forward * input.vector.y * Speed * GameTime.Delta + right * input.vector.x * Speed * GameTime.Delta;
             velocity = Vector3.ProjectOnPlane(velocity, ground_normal);
 
-            if (input.jump && Time.time - was_grounded_time < was_grounded_time_limit)
+            if (input.jump && (IsGrounded || Time.time - was_grounded_time < was_grounded_time_limit))
             {
                 jump_power = JumpSpeed;
                 velocity += Vector3.up * jump_power;
                 StartCoroutine(jumping());
+                // A jump uses up the time left to jump after leaving the ground.
+                was_grounded_time = float.NegativeInfinity;
             }
 
             if (IsGrounded)
             {
-                was_grounded_time = Time.time;
+                if (!input.jump)
+                    was_grounded_time = Time.time;
                 if (input.run)
                 {
                     velocity *= RunSpeed;

@@ -24,14 +24,15 @@ public class PlayerSpawn : PrefabSpawner<GameObject>
     void Awake()
     {
         var cam = GetComponent<Camera>();
-        // Disables this object's own camera, and below the first child camera, before the player
-        // exists.
+        // Disables this object's own camera, and below the cameras of its children, before the
+        // player exists.
         if(cam != null) cam.enabled = false;
 
-        cam = GetComponentInChildren<Camera>();
-        if(cam != null) cam.enabled = false;
+        foreach(var child_cam in GetComponentsInChildren<Camera>())
+            child_cam.enabled = false;
 
-        var prefab = PrefabVR;
+        // Standard takes the standard prefab; Auto, like CameraSpawn's Auto, takes the VR one.
+        var prefab = Type == PlayerSpawnType.Standard ? PrefabStandard : PrefabVR;
         var player = (GameObject)Instantiate(prefab, transform.position, transform.rotation);
         
         if(!Multiplayer)

@@ -39,8 +39,9 @@ namespace Oblerio
         void SpawnRandom(Vector3 prev_pos)
         {
             Vector3 spawn_point = spawn_points[UnityEngine.Random.Range(0, spawn_points.Length)];
+            bool any_far = System.Array.Exists(spawn_points, p => Vector3.Distance(prev_pos, p) >= 20);
 
-            while (Vector3.Distance(prev_pos, spawn_point) < 20)
+            while (any_far && Vector3.Distance(prev_pos, spawn_point) < 20)
             {
                 spawn_point = spawn_points[UnityEngine.Random.Range(0, spawn_points.Length)];
             }

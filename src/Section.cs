@@ -34,6 +34,9 @@ namespace Oblerio
 		/// Вызывается при изменении состояния секции (актив/неактив)
 		/// </summary>
 		public event Action<Section> ActiveStateChanged;  
+
+		// How many of this section's triggers the player is inside.
+		int player_triggers;
 		
 		/// <summary>
 		/// Polls every 0.1 s until an object tagged Player exists, then sets the starting state
@@ -73,12 +76,12 @@ namespace Oblerio
 
 		private void OnTriggerEnter(Collider other)
 		{
-			if (other.CompareTag("Player")) activate();			
+			if (other.CompareTag("Player")) { player_triggers++; activate(); }
 		}
 
 		private void OnTriggerExit(Collider other)
 		{
-			if (other.CompareTag("Player")) deactivate();			
+			if (other.CompareTag("Player") && --player_triggers <= 0) { player_triggers = 0; deactivate(); }
 		}
 
 		// активация секции

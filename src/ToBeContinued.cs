@@ -13,6 +13,7 @@ namespace Oblerio
         public float DelayIn = 5.0f;
         public float DelayOut = 5.0f;
         public float FadeSpeed = 1.0f;
+        bool started;
 
         void Awake()
         {
@@ -23,10 +24,11 @@ namespace Oblerio
 
         void OnTriggerEnter(Collider other)
         {
-            if (!other.CompareTag("Player"))
+            if (!other.CompareTag("Player") || started)
             {
                 return;
             }
+            started = true;
             StartCoroutine("FadeOut");
         }
 

@@ -9,7 +9,8 @@ namespace Oblerio
     {
         void OnTriggerEnter(Collider other)
         {
-            Loader.SetTutorIsCompleted();
+            if (other.CompareTag("Player"))
+                Loader.SetTutorIsCompleted();
         }
     }
 }

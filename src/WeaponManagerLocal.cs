@@ -125,11 +125,12 @@ namespace Oblerio
 
 		public void SetAmmo(int count)
 		{
+			int diff = count - this.ammo_count;
 			this.ammo_count = count;
 
 			if (this.OnAmmoCountChanged != null)
 			{
-				this.OnAmmoCountChanged(this, count);
+				this.OnAmmoCountChanged(this, diff);
 			}
 		}
 

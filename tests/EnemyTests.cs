@@ -6,8 +6,8 @@ namespace Oblerio.Tests
 {
 	public class EnemyTests : WorldTest
 	{
-		/// <summary>An EnemyManager with spawn points at 5 (too near the target at the origin), 50 and 60.</summary>
-		static EnemyManager Manager(int maximum)
+		/// <summary>An EnemyManager with spawn points at 5 (too near the target at the origin), 50 and 60, or at 5 alone.</summary>
+		static EnemyManager Manager(int maximum, bool far = true)
 		{
 			var enemy = Host.Prefab("Enemy", typeof(Enemy), typeof(NavMeshAgent), typeof(AudioSource));
 			Arena.Child(enemy, "Body", Vector3.zero, typeof(MeshRenderer)).GetComponent<MeshRenderer>().sharedMaterial = new Material((Shader)null);
@@ -18,6 +18,7 @@ namespace Oblerio.Tests
 				m.ScaleRange = new Vector2(0.5f, 1.5f);
 				m.EnemyCountMaximum = maximum;
 				Arena.Child(m.gameObject, "Near", new Vector3(5f, 0f, 0f));
+				if (!far) return;
 				Arena.Child(m.gameObject, "Far", new Vector3(50f, 0f, 0f));
 				Arena.Child(m.gameObject, "Farther", new Vector3(0f, 0f, -60f));
 			});
@@ -54,6 +55,18 @@ namespace Oblerio.Tests
 			Manager(2);
 			Host.Run(30f);
 			Assert.Equal(2, Enemies().Length);
+		}
+
+		[Fact]
+		public void Manager_with_no_point_far_enough_waits_and_spawns_once_the_target_moves_away()
+		{
+			var manager = Manager(15, false);
+			Host.Step(2);
+			Assert.Empty(Enemies());
+			manager.EnemyTarget.position = new Vector3(50f, 0f, 0f);
+			Host.Run(5f);
+			Assert.Equal(5f, Enemies().Single().transform.position.x, 1);
+			Assert.Empty(Host.Exceptions);
 		}
 	}
 }

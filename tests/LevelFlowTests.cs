@@ -53,11 +53,14 @@ namespace Oblerio.Tests
 		}
 
 		[Fact]
-		public void Sequence_throws_on_its_last_scene_and_for_an_unknown_bundle()
+		public void Sequence_starts_over_after_its_last_scene_and_throws_for_an_unknown_bundle()
 		{
 			Host.RegisterScene("Finish-01", () => { });
+			Host.RegisterScene("Tutor2-07", () => { });
 			Host.LoadScene("Finish-01");
-			Assert.Throws<IndexOutOfRangeException>(() => LevelSequence.NextLevel());
+			LevelSequence.NextLevel();
+			Host.Step();
+			Assert.Equal("Tutor2-07", Application.loadedLevelName);
 
 			ForgetSequence();
 			Application.bundleIdentifier = "com.oblerio.unknown";

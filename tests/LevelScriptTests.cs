@@ -137,6 +137,25 @@ namespace Oblerio.Tests
 		}
 
 		[Fact]
+		public void Section_stays_active_while_the_player_walks_from_one_of_its_triggers_into_another()
+		{
+			Section section = null;
+			var player = Arena.Load(p => section = Trigger<Section>("Section", new Vector3(0f, 2f, 0f), new Vector3(10f, 4f, 10f), s =>
+			{
+				var second = s.gameObject.AddComponent<BoxCollider>();
+				second.isTrigger = true;
+				second.center = new Vector3(0f, 0f, 10f);
+				second.size = new Vector3(10f, 4f, 10f);
+			}));
+			Host.Run(0.3f);
+			Walk(player, new Vector3(0f, 0f, 5f));
+			Walk(player, new Vector3(0f, 0f, 10f));
+			Assert.True(section.Active && section.Visible);
+			Walk(player, new Vector3(0f, 0f, 20f));
+			Assert.False(section.Active || section.Visible);
+		}
+
+		[Fact]
 		public void Doors_close_again_when_the_player_leaves()
 		{
 			var player = Arena.Load(p => Doors(p, 2f));

@@ -77,6 +77,23 @@ namespace Oblerio.Tests
 		}
 
 		[Fact]
+		public void A_point_with_one_spot_comes_back_there()
+		{
+			var point = Pickup<PointBox>("Point");
+			point.AddComponent<LineRenderer>();
+			var player = Arena.Load(p => Build.Add<PointManager>("Points", m =>
+			{
+				m.PointPrefab = point;
+				m.PointLightMaterial = new Material((Shader)null);
+				m.EnemyManager = new GameObject("EnemyManager");
+				Arena.Child(m.gameObject, "A", new Vector3(0f, 0.5f, 5f));
+			}));
+			Touch(player, new Vector3(0f, 0f, 5f));
+			Build.Near(new Vector3(0f, 0.5f, 5f), Object.FindObjectsOfType<PointBox>().Single().transform.position);
+			Assert.Empty(Host.Exceptions);
+		}
+
+		[Fact]
 		public void Pickups_and_checkpoints_touched_by_what_is_not_the_player_stay()
 		{
 			var ammo = Pickup<AmmoPickup>("AmmoPickup");

@@ -86,7 +86,10 @@ namespace Oblerio.Tests
 			Host.Tap(KeyCode.Space);
 			Assert.True(Host.RunUntil(() => player.transform.position.y > 1f, 0.5f));
 			Assert.False(player.Move.IsGrounded);
-			Assert.True(Host.RunUntil(() => player.Move.IsGrounded, 2f));
+			Host.Tap(KeyCode.Space);
+			float peak = 0f;
+			Assert.True(Host.RunUntil(() => { peak = Mathf.Max(peak, player.transform.position.y); return player.Move.IsGrounded; }, 2f));
+			Assert.True(peak < 4.5f, "a press in the air jumped again, up to " + peak);
 			Assert.Equal(0f, player.transform.position.y, 1);
 
 			Host.Run(1f);
@@ -118,16 +121,27 @@ namespace Oblerio.Tests
 		}
 
 		[Fact]
-		public void Single_player_spawn_removes_the_network_and_timer_parts_before_they_start()
+		public void Single_player_spawn_makes_the_standard_player_and_removes_the_network_and_timer_parts_before_they_start()
 		{
 			var prefab = Host.Prefab("Player", typeof(Rigidbody), typeof(NetworkObject), typeof(LocalPlayerHead), typeof(LocalGamePlayer), typeof(TimerHud));
 			prefab.GetComponent<TimerHud>().Text = Arena.Child(prefab, "TimerText", Vector3.zero, typeof(Text)).GetComponent<Text>();
 			GameObject player = null;
-			Host.RegisterScene("Level", () => Build.Add<PlayerSpawn>("PlayerSpawn", s => s.PrefabVR = prefab).OnSpawn(p => player = p));
+			Host.RegisterScene("Level", () => Build.Add<PlayerSpawn>("PlayerSpawn", s => { s.Type = PlayerSpawn.PlayerSpawnType.Standard; s.PrefabStandard = prefab; s.PrefabVR = Host.Prefab("VRPlayer"); }).OnSpawn(p => player = p));
 			Host.LoadScene("Level");
 			Host.Step(3);
 			Assert.Empty(Host.Exceptions);
 			Assert.True(player.GetComponent<NetworkObject>() == null && player.GetComponentInChildren<Text>() == null);
+		}
+
+		[Fact]
+		public void Camera_follows_the_player_without_a_collider_raycast_root()
+		{
+			var player = Level.Load(new Vector3(0f, 1f, 0f));
+			player.GetComponent<AlignCamera>().ColliderRaycastRoot = null;
+			Host.Run(1f);
+			Assert.Empty(Host.Exceptions);
+			var camera = player.Camera.Position.position - player.transform.position;
+			Assert.True(camera.z < -0.5f && camera.y > 2f, "camera at " + camera);
 		}
 	}
 }
