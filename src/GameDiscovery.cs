@@ -87,7 +87,8 @@ namespace Oblerio
         /// <summary>
         /// Expects colon-separated data of the form vrtps:name:ip:port:level and ignores any other
         /// prefix. Entries are keyed by the IP inside the payload, not by fromAddress, so repeated
-        /// broadcasts update a single entry. GameCreated fires on every matching broadcast,
+        /// broadcasts update a single entry, the listed one once the game is in OpenGames.
+        /// GameCreated fires on every matching broadcast,
         /// including repeats.
         /// </summary>
         public override void OnReceivedBroadcast(string fromAddress, int fromPort, string data)
@@ -105,7 +106,7 @@ namespace Oblerio
 
                 OpenGame game;
                 if (!openGames.ContainsKey(ip)) {
-                    game = new OpenGame();
+                    game = OpenGames.ContainsKey(ip) ? OpenGames[ip] : new OpenGame();
                     openGames.Add(ip, game);
                 } else {
                     game = openGames[ip];

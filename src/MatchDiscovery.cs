@@ -2,7 +2,8 @@
  * Wraps the UNet matchmaker. Once asked to, it polls the online match list every 5 seconds and
  * publishes successful results through MatchListUpdated, and it creates matches on request. For a
  * created match, the access token is registered and the server listens on port 9000 before
- * MatchCreated is raised, so subscribers can start hosting right away. The matchmaker starts in
+ * MatchCreated is raised, so subscribers can start hosting right away. Joining a listed match
+ * registers its access token and starts the client on it. The matchmaker starts in
  * Start, so listing and creating rely on Start having run on the object that holds
  * NetworkManager2.
  */
@@ -109,7 +110,20 @@ namespace Oblerio
 
         public void JoinMatch(MatchDesc match)
         {
-            manager.StartClient();
+            manager.matchMaker.JoinMatch(match.networkId, "", OnMatchJoined);
+        }
+
+        private void OnMatchJoined(JoinMatchResponse matchResponse)
+        {
+            if (matchResponse.success)
+            {
+                Utility.SetAccessTokenForNetwork(matchResponse.networkId, new NetworkAccessToken(matchResponse.accessTokenString));
+                manager.StartClient(new MatchInfo(matchResponse));
+            }
+            else
+            {
+                Debug.LogError("Join match failed: " + matchResponse.extendedInfo);
+            }
         }
     }
 }

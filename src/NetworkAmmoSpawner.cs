@@ -47,7 +47,8 @@ namespace Oblerio
 
 
         private void OnDisable() {
-            weapons.OnAmmoCountChanged -= OnAmmoCountChanged;
+            if (weapons != null)
+                weapons.OnAmmoCountChanged -= OnAmmoCountChanged;
         }
 
 

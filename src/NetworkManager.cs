@@ -148,7 +148,7 @@ namespace Oblerio
 
 			Debug.Log ("StartBroadcast: " + key + " / " + error);
 
-			broadcasting = true;
+			broadcasting = ret;
 			return error;
 		}
 
@@ -371,6 +371,7 @@ namespace Oblerio
 				if (server_cn != null && server_cn != first_cn)
 				{
 					server_cn.ServerOff ();
+					server_cn.is_server = false;
 				}
 
 				if (server_cn == null || server_cn != first_cn)
@@ -388,6 +389,8 @@ namespace Oblerio
 			{
 				IsServer = true;
 				server_connection = null;
+				if (server_cn != null)
+					server_cn.is_server = false;
 
 				LogUI.Write ("Server: ME");
 			}

@@ -62,7 +62,8 @@ namespace Oblerio
         {
             Vector2 input = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
             if (input.magnitude > 0f) {
-                CallCmdMove(input);
+                // Scaled by this client's frame time, so the speed doesn't depend on the frame rates.
+                CallCmdMove(input * Time.deltaTime);
             }
         }
 
@@ -89,7 +90,7 @@ namespace Oblerio
         [Command]
         private void CmdMove(Vector2 input)
         {
-            transform.position += new Vector3(input.x*MoveSpeed*Time.deltaTime,0, input.y*MoveSpeed*Time.deltaTime);
+            transform.position += new Vector3(input.x*MoveSpeed,0, input.y*MoveSpeed);
             Networkserver_pos = transform.position;
         }
 

@@ -52,7 +52,7 @@ namespace Oblerio
             var player_position = reader.ReadVector3();
             var player_rotation = reader.ReadQuaternion();
 
-            var player_go = UnityEngine.Object.Instantiate(RemotePlayerPrefab, player_position, Quaternion.identity) as GameObject;
+            var player_go = UnityEngine.Object.Instantiate(RemotePlayerPrefab, player_position, player_rotation) as GameObject;
             var network_player = player_go.GetComponent<NetworkObject>();
             network_player.uid = player_uid;
 

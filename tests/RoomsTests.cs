@@ -110,6 +110,12 @@ namespace Oblerio.Tests
 			Assert.True(player == null);
 			// Silent now, the game is dropped from the other game's list.
 			Assert.True(Host.RunUntil(() => list.GetComponentsInChildren<StartGameButton>().Length == 0, 65f), "join button kept");
+
+			// The other game joins the room it listed: its client starts on that match.
+			var room = other.GetComponent<MatchDiscovery>().MatchList.Single(m => m.name == "MP-01");
+			other.GetComponent<MatchDiscovery>().JoinMatch(room);
+			Assert.True(Host.RunUntil(() => other.isClient, 1f), "room not joined");
+			Assert.Equal(room.networkId, other.matchInfo.networkId);
 			Assert.Empty(Host.Exceptions);
 			Assert.DoesNotContain(Host.Log, l => l.StartsWith("Error:"));
 		}

@@ -218,6 +218,7 @@ namespace UnityEngine.Networking
 		public int networkPort = 7777;
 		public GameObject playerPrefab;
 		public NetworkMatch matchMaker;
+		public MatchInfo matchInfo;
 
 		NetworkClient client;
 		bool host, server_started;
@@ -259,6 +260,13 @@ namespace UnityEngine.Networking
 			NetworkClient.active = true;
 			OnStartClient(client);
 			return client;
+		}
+
+		/// <summary>A client on a joined match: as StartClient, with the match kept in matchInfo.</summary>
+		public NetworkClient StartClient(MatchInfo info)
+		{
+			matchInfo = info;
+			return StartClient();
 		}
 
 		/// <summary>The server, then its own client; the local player comes once the online scene is in.</summary>

@@ -1,7 +1,7 @@
 // Unity engine stand-in written for this project: UNet's matchmaker API (NetworkMatch and its
 // requests and responses) in the form the game's scripts use. The matchmaker is kept in this
 // process: CreateMatch records the match and answers with its ids, ListMatches answers the
-// recorded ones. A match lasts as long as the NetworkMatch that created it (its host's game).
+// recorded ones, JoinMatch takes a seat in a recorded one. A match lasts as long as the NetworkMatch that created it (its host's game).
 // Answers arrive on the next frame, as a coroutine, like UNet's web requests.
 using System;
 using System.Collections;
@@ -44,9 +44,25 @@ namespace UnityEngine.Networking.Match
 		public List<MatchDesc> matches { get; set; }
 	}
 
+	public class JoinMatchResponse
+	{
+		public bool success { get; set; }
+		public string extendedInfo { get; set; }
+		public NetworkID networkId { get; set; }
+		public NodeID nodeId { get; set; }
+		public string accessTokenString { get; set; }
+	}
+
 	public class MatchInfo
 	{
 		public MatchInfo(CreateMatchResponse matchResponse)
+		{
+			networkId = matchResponse.networkId;
+			nodeId = matchResponse.nodeId;
+			accessToken = new NetworkAccessToken(matchResponse.accessTokenString);
+		}
+
+		public MatchInfo(JoinMatchResponse matchResponse)
 		{
 			networkId = matchResponse.networkId;
 			nodeId = matchResponse.nodeId;
@@ -110,6 +126,27 @@ namespace UnityEngine.Networking.Match
 				found.Add(m.desc);
 			}
 			var response = new ListMatchResponse { success = true, extendedInfo = "", matches = found };
+			return StartCoroutine(Answer(callback, response));
+		}
+
+		/// <summary>Takes a seat in the recorded match; a match that is gone or full refuses.</summary>
+		public Coroutine JoinMatch(NetworkID netId, string matchPassword, ResponseDelegate<JoinMatchResponse> callback)
+		{
+			var found = matches.Find(m => m.desc.networkId == netId);
+			var response = new JoinMatchResponse { success = false, extendedInfo = "no such match" };
+			if (found != null && found.desc.currentSize >= found.desc.maxSize) response.extendedInfo = "match full";
+			else if (found != null)
+			{
+				found.desc.currentSize++;
+				response = new JoinMatchResponse
+				{
+					success = true,
+					extendedInfo = "",
+					networkId = netId,
+					nodeId = (NodeID)next_node_id++,
+					accessTokenString = NewAccessToken(),
+				};
+			}
 			return StartCoroutine(Answer(callback, response));
 		}
 
