@@ -38,8 +38,9 @@ namespace Oblerio
             {
                 // Stays 0.1 short of the surface; a hit 50 away with Distance 100 gives z 49.9 and
                 // scale 0.5.
-                pos.z = Vector3.Distance(CameraDirection.position, hit.point) - 0.1f;
-                transform.localScale = Vector3.one * (Vector3.Distance(CameraDirection.position, hit.point) / Distance);
+                var distance = Vector3.Distance(CameraDirection.position, hit.point);
+                pos.z = distance - 0.1f;
+                transform.localScale = Vector3.one * (distance / Distance);
             }
             else
             {
