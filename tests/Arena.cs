@@ -28,7 +28,7 @@ namespace Oblerio.Tests
 			return player;
 		}
 
-		static GameObject Body()
+		public static GameObject Body()
 		{
 			var body = Host.Prefab("Player", typeof(Rigidbody), typeof(CapsuleCollider), typeof(AudioSource), typeof(Player),
 				typeof(PlayerClientMove), typeof(PlayerHealth), typeof(WeaponManagerLocal), typeof(PlayerSpawnPosition), typeof(PlayerPickuper));

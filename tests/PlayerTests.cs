@@ -30,28 +30,14 @@ namespace Oblerio.Tests
 			return player;
 		}
 
+		/// <summary>The arena's player body, with the camera aligned behind it.</summary>
 		static GameObject Body()
 		{
-			var body = Host.Prefab("Player", typeof(Rigidbody), typeof(CapsuleCollider), typeof(Player), typeof(PlayerClientMove),
-				typeof(WeaponManagerLocal), typeof(PlayerSpawnPosition), typeof(AlignCamera));
-			body.tag = "Player";
-			var capsule = body.GetComponent<CapsuleCollider>();
-			capsule.center = Vector3.up;
-			var player = body.GetComponent<Player>();
-			player.BodyCollider = capsule;
-			player.BodyModel = Arena.Child(body, "Model", Vector3.zero, typeof(Animator)).transform;
-			var move = body.GetComponent<PlayerClientMove>();
-			move.Rigidbody = body.GetComponent<Rigidbody>();
-			move.Model = player.BodyModel.GetComponent<Animator>();
-			WorldTest.Set(move, "GroundedLayerMask", (LayerMask)1);
-			WorldTest.Set(body.GetComponent<PlayerSpawnPosition>(), "PlayerBody", body.transform);
-			var align = body.GetComponent<AlignCamera>();
+			var body = Arena.Body();
+			var align = body.AddComponent<AlignCamera>();
 			align.CameraTarget = Arena.Child(body, "CameraTarget", new Vector3(0f, 1.5f, 0f)).transform;
 			align.ColliderRaycastRoot = Arena.Child(align.CameraTarget.gameObject, "RaycastRoot", new Vector3(1f, 0.5f, -3f), typeof(CameraColliderRaycastRoot)).GetComponent<CameraColliderRaycastRoot>();
 			align.Speed = 5f;
-			var shoot = body.GetComponent<WeaponManagerLocal>();
-			shoot.WeaponsPrefab = Host.Prefab("Weapons");
-			Arena.Child(shoot.WeaponsPrefab, "Rifle", Vector3.zero, typeof(AssaultRifle));
 			return body;
 		}
 	}
