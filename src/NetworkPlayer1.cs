@@ -1,5 +1,4 @@
 using System;
-using System.Runtime.InteropServices;
 using UnityEngine;
 using UnityEngine.Networking;
 
@@ -127,7 +126,6 @@ namespace Oblerio
             {
                 return server_pos;
             }
-            [param: In]
             set
             {
                 SetSyncVar<Vector3>(value,ref server_pos,1u);
@@ -140,7 +138,6 @@ namespace Oblerio
             {
                 return server_rot;
             }
-            [param: In]
             set
             {
                 SetSyncVar<Quaternion>(value,ref server_rot,2u);
@@ -186,7 +183,7 @@ namespace Oblerio
             }
             NetworkWriter networkWriter = new NetworkWriter();
             networkWriter.Write((short)0);
-            networkWriter.Write((short)((ushort)5));
+            networkWriter.Write((short)5);
             networkWriter.WritePackedUInt32((uint)kCmdCmdRaycast);
             networkWriter.Write(GetComponent<NetworkIdentity>().netId);
             networkWriter.Write(origin);
@@ -206,7 +203,7 @@ namespace Oblerio
             }
             NetworkWriter networkWriter = new NetworkWriter();
             networkWriter.Write((short)0);
-            networkWriter.Write((short)((ushort)5));
+            networkWriter.Write((short)5);
             networkWriter.WritePackedUInt32((uint)kCmdCmdMove);
             networkWriter.Write(GetComponent<NetworkIdentity>().netId);
             networkWriter.Write(input);
@@ -225,7 +222,7 @@ namespace Oblerio
             }
             NetworkWriter networkWriter = new NetworkWriter();
             networkWriter.Write((short)0);
-            networkWriter.Write((short)((ushort)5));
+            networkWriter.Write((short)5);
             networkWriter.WritePackedUInt32((uint)kCmdCmdShoot);
             networkWriter.Write(GetComponent<NetworkIdentity>().netId);
             networkWriter.Write(origin);
@@ -242,9 +239,7 @@ namespace Oblerio
         static NetworkPlayer1()
         {
             RegisterCommandDelegate(typeof(NetworkPlayer1), kCmdCmdRaycast, new CmdDelegate(InvokeCmdCmdRaycast));
-            kCmdCmdMove = -78711373;
             RegisterCommandDelegate(typeof(NetworkPlayer1), kCmdCmdMove, new CmdDelegate(InvokeCmdCmdMove));
-            kCmdCmdShoot = 1860241021;
             RegisterCommandDelegate(typeof(NetworkPlayer1), kCmdCmdShoot, new CmdDelegate(InvokeCmdCmdShoot));
             NetworkCRC.RegisterBehaviour("NetworkPlayer1", 0);
         }
@@ -257,25 +252,25 @@ namespace Oblerio
                 writer.Write(server_rot);
                 result = true;
             } else {
-                bool flag = false;
+                bool wrote_dirty_bits = false;
                 if ((syncVarDirtyBits & 1u) != 0u) {
-                    if (!flag) {
+                    if (!wrote_dirty_bits) {
                         writer.WritePackedUInt32(syncVarDirtyBits);
-                        flag = true;
+                        wrote_dirty_bits = true;
                     }
                     writer.Write(server_pos);
                 }
                 if ((syncVarDirtyBits & 2u) != 0u) {
-                    if (!flag) {
+                    if (!wrote_dirty_bits) {
                         writer.WritePackedUInt32(syncVarDirtyBits);
-                        flag = true;
+                        wrote_dirty_bits = true;
                     }
                     writer.Write(server_rot);
                 }
-                if (!flag) {
+                if (!wrote_dirty_bits) {
                     writer.WritePackedUInt32(syncVarDirtyBits);
                 }
-                result = flag;
+                result = wrote_dirty_bits;
             }
             return result;
         }
@@ -287,11 +282,11 @@ namespace Oblerio
                 server_rot = reader.ReadQuaternion();
                 return;
             }
-            int num = (int)reader.ReadPackedUInt32();
-            if ((num & 1) != 0) {
+            uint dirty_bits = reader.ReadPackedUInt32();
+            if ((dirty_bits & 1u) != 0u) {
                 server_pos = reader.ReadVector3();
             }
-            if ((num & 2) != 0) {
+            if ((dirty_bits & 2u) != 0u) {
                 server_rot = reader.ReadQuaternion();
             }
         }

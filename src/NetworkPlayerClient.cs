@@ -20,16 +20,15 @@ namespace Oblerio
     
         private void Update()
         {
-            Vector2 vector = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
-            if (vector.magnitude > 0f) {
-                server.CallCmdMove(vector);
+            Vector2 input = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
+            if (input.magnitude > 0f) {
+                server.CallCmdMove(input);
             }
         }
 
         private void UNetVersion() { }
         public override bool OnSerialize(NetworkWriter writer, bool forceAll) {
-            bool result = default (bool);;
-            return result;
+            return false;
         }
         public override void OnDeserialize(NetworkReader reader, bool initialState) {}
     }

@@ -46,7 +46,7 @@ namespace Oblerio
 
             NetworkWriter networkWriter = new NetworkWriter();
             networkWriter.Write((short)0);
-            networkWriter.Write((short)((ushort)5));
+            networkWriter.Write((short)5);
             networkWriter.WritePackedUInt32((uint)kCmdCmdMove);
             networkWriter.Write(GetComponent<NetworkIdentity>().netId);
             networkWriter.Write(input);
@@ -57,13 +57,11 @@ namespace Oblerio
 
         static NetworkPlayerServer()
         {
-            kCmdCmdMove = -1326777117;
             RegisterCommandDelegate(typeof(NetworkPlayerServer), kCmdCmdMove, new CmdDelegate(InvokeCmdCmdMove));
             NetworkCRC.RegisterBehaviour("NetworkPlayerServer", 0);
         }
         public override bool OnSerialize(NetworkWriter writer, bool forceAll) {
-            bool result = default (bool);;
-            return result;
+            return false;
         }
         public override void OnDeserialize(NetworkReader reader, bool initialState) {}
     }
