@@ -35,7 +35,7 @@ namespace Oblerio
 
 		IEnumerator Start()
 		{
-			LogEvent(gameObject.name, "app.start", (SimpleJSON.JSONNode)DeviceInfo.Value);
+			LogEvent(gameObject.name, "app.start", DeviceInfo.Value);
 			yield return null;
 		}
 
@@ -100,7 +100,7 @@ namespace Oblerio
 				}
 			}
 
-			LogEvent(object_name, event_name, (SimpleJSON.JSONNode)param);
+			LogEvent(object_name, event_name, param);
 		}
 
 		public static void LogEvent(string object_name, string event_name)

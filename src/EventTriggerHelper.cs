@@ -2,7 +2,6 @@
  * Adds a callback to an EventTrigger by appending a new entry on every call, so repeated calls for
  * the same event type each add their own entry.
  */
-using System.Runtime.CompilerServices;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -1,4 +1,3 @@
-using UnityEngine.Networking;
 using System.Collections.Generic;
 namespace Oblerio
 {
@@ -13,9 +12,9 @@ namespace Oblerio
 		}
 		public void Serialize(TpsNetworkWriter writer)
 		{
-			((NetworkWriter)writer).Write(uid);
-			((NetworkWriter)writer).Write(score);
-			((NetworkWriter)writer).Write(update);
+			writer.Write(uid);
+			writer.Write(score);
+			writer.Write(update);
 			writer.Write(name);
 		}
 		public void Deserialize(TpsNetworkReader reader)
@@ -76,7 +75,7 @@ namespace Oblerio
 
 		public void Serialize(TpsNetworkWriter writer)
 		{
-			((NetworkWriter)writer).Write(Count);
+			writer.Write(Count);
 			foreach(ScoreItem i in this)
 				i.Serialize(writer);
 		}
