@@ -139,7 +139,7 @@ namespace Oblerio
 				socketId,
 				socketPort,
 				key,
-				3,
+				network_version,
 				3,
 				data,
 				data.Length,
@@ -164,7 +164,7 @@ namespace Oblerio
 			NetworkTransport.SetBroadcastCredentials (
 				socketId,//recHostId
 				key,
-				3,
+				network_version,
 				3,
 				out error);
 
@@ -271,7 +271,7 @@ namespace Oblerio
 
 			var reader = new TpsNetworkReader (recBuffer);
 			var int_type = reader.ReadInt32 ();
-			var m_type = (NetworkMessageType)(int)int_type;
+			var m_type = (NetworkMessageType)int_type;
 
 			if (message_handlers.ContainsKey (m_type))
 			{
