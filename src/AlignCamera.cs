@@ -118,9 +118,7 @@ namespace Oblerio {
             if (nearest_hit.has_hit) {
                 if (nearest_hit.distance < Vector3.Distance(from, to)) {
                     Vector3 dir = (to - from).normalized;
-                    float angle = Vector3.Angle(-dir, nearest_hit.normal);
-                    var a = nearest_hit.distance;
-                    clip_position = (from + (dir * (a + ClipOffset)));
+                    clip_position = (from + (dir * (nearest_hit.distance + ClipOffset)));
 
                     return true;
                 }
