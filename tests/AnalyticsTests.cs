@@ -15,7 +15,7 @@ using Xunit;
 
 namespace Oblerio.Tests
 {
-	/// <summary>J15 and J16: events posted to a listener on a loopback port, and the Google Analytics plug-in.</summary>
+	/// <summary>Analytics: events posted to a listener on a loopback port, and the Google Analytics plug-in.</summary>
 	public class AnalyticsTests : WorldTest
 	{
 		readonly HttpListener listener = new HttpListener();

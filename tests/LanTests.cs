@@ -10,7 +10,7 @@ using Object = UnityEngine.Object;
 namespace Oblerio.Tests
 {
 	/// <summary>
-	/// The LAN games (J17, J18): the game binds 127.0.0.1:8888 and the test plays the other game
+	/// The LAN games (deathmatch and VR tag): the game binds 127.0.0.1:8888 and the test plays the other game
 	/// (LanPeer) on 127.0.0.2 (and 127.0.0.3), over the stand-in's real UDP transport.
 	/// </summary>
 	public class LanTests : WorldTest
@@ -45,7 +45,7 @@ namespace Oblerio.Tests
 
 		bool Until(Func<bool> condition, float seconds = 2f) { return LanPeer.Until(condition, seconds, peers.ToArray()); }
 
-		// ---- J17: deathmatch ----
+		// ---- deathmatch ----
 
 		/// <summary>The test arena as a deathmatch level: session, network manager with its remote player prefab, scores.</summary>
 		static Player Deathmatch(Action more = null)
@@ -250,7 +250,7 @@ namespace Oblerio.Tests
 			Assert.Empty(Host.Exceptions);
 		}
 
-		// ---- J18: VR tag ----
+		// ---- VR tag ----
 
 		[Fact]
 		public void Tag_game_shares_heads_makes_the_younger_player_active_and_passes_it_on_by_touch()

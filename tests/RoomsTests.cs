@@ -11,7 +11,7 @@ using Xunit;
 namespace Oblerio.Tests
 {
 	/// <summary>
-	/// Online rooms on UNet (J19). The game under test binds 127.0.0.1; the other game of the LAN
+	/// Online rooms on UNet. The game under test binds 127.0.0.1; the other game of the LAN
 	/// runs in this process on 127.0.0.2, where the broadcasts are sent.
 	/// </summary>
 	public class RoomsTests : WorldTest
