@@ -19,13 +19,18 @@ namespace UnityEngine.Networking.Match
 		public string password { get; set; }
 	}
 
-	public class CreateMatchResponse
+	// What the create and join answers share: the match's ids and the access token to it.
+	public class MatchResponse
 	{
 		public bool success { get; set; }
 		public string extendedInfo { get; set; }
 		public NetworkID networkId { get; set; }
 		public NodeID nodeId { get; set; }
 		public string accessTokenString { get; set; }
+	}
+
+	public class CreateMatchResponse : MatchResponse
+	{
 	}
 
 	public class MatchDesc
@@ -44,25 +49,13 @@ namespace UnityEngine.Networking.Match
 		public List<MatchDesc> matches { get; set; }
 	}
 
-	public class JoinMatchResponse
+	public class JoinMatchResponse : MatchResponse
 	{
-		public bool success { get; set; }
-		public string extendedInfo { get; set; }
-		public NetworkID networkId { get; set; }
-		public NodeID nodeId { get; set; }
-		public string accessTokenString { get; set; }
 	}
 
 	public class MatchInfo
 	{
-		public MatchInfo(CreateMatchResponse matchResponse)
-		{
-			networkId = matchResponse.networkId;
-			nodeId = matchResponse.nodeId;
-			accessToken = new NetworkAccessToken(matchResponse.accessTokenString);
-		}
-
-		public MatchInfo(JoinMatchResponse matchResponse)
+		public MatchInfo(MatchResponse matchResponse)
 		{
 			networkId = matchResponse.networkId;
 			nodeId = matchResponse.nodeId;
